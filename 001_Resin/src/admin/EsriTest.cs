@@ -14,6 +14,7 @@ using System.Text;
 using Resin.ArcWeb_Authentication;
 using Resin.ArcWeb_AddressFinder;
 using Resin.ArcWeb_Mapping;
+using Envelope = Resin.ArcWeb_Mapping.Envelope;
 
 namespace Resin.admin
 {

@@ -13,6 +13,7 @@ namespace Resin.analysis
 
 	using Resin;
 	using Resin.ArcWeb_Mapping;
+	using Envelope = Resin.ArcWeb_Mapping.Envelope;
 	using Resin.ArcWeb_Authentication;
 
 	public class InventoryAggregateByCountyMap : ResinAnalysisPage

@@ -23,16 +23,16 @@ namespace Resin
 		}	
 		
 		/// <summary>
-		/// Application["appPath"] is set in BeginRequest, which may not have run yet, so the home
-		/// URLs can be missing the application path.
+		/// Sets Application["appPath"] first, so the home URLs hold the application path.
 		/// </summary>
 		protected void Application_Start(Object sender, EventArgs e)
 		{
+			Application["appPath"] = HttpRuntime.AppDomainAppVirtualPath.TrimEnd('/') + "/";
 			ResinApplication.defaultHomeUrl = Application["appPath"] + "logout.aspx";
 			ResinApplication.adminHomeUrl = Application["appPath"] + "admin/home.aspx";
 			ResinApplication.dataManagerHomeUrl = Application["appPath"] + "manager/default.aspx";
 			ResinApplication.dataEntererHomeUrl = Application["appPath"] + "dataentry/default.aspx";
-			ResinApplication.dataAnalystHomeUrl = Application["appPath"] + "reports/home.aspx";
+			ResinApplication.dataAnalystHomeUrl = Application["appPath"] + "common/Reports.aspx";
 
 			#region create privilege constants
 			//

@@ -144,7 +144,7 @@ namespace Resin
 						postLoginPage = ResinApplication.dataManagerHomeUrl;
 					else if(resinSession.IsDataEnterer)
 						postLoginPage = ResinApplication.dataEntererHomeUrl;
-					else if(resinSession.IsDataAnalyst)
+					else if(resinSession.HighestOutputPrivilege > 0)
 						postLoginPage = ResinApplication.dataAnalystHomeUrl;
 					else
 						postLoginPage = ResinApplication.defaultHomeUrl;

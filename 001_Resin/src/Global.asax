@@ -1,0 +1,1 @@
+<%@ Application Inherits="Resin.Global" Language="C#" %>

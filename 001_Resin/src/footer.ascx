@@ -1,0 +1,3 @@
+<%@ Control Language="C#" AutoEventWireup="false" Inherits="Resin.footer" %>
+<hr />
+<small>Resource Inventory</small>

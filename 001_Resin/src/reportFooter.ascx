@@ -1,0 +1,2 @@
+<%@ Control Language="C#" AutoEventWireup="false" Inherits="Resin.reportFooter" %>
+<p><small>Printed <%= DateTime.Now %></small></p>

@@ -1,0 +1,2 @@
+<%@ Control Language="C#" AutoEventWireup="false" Inherits="Resin.reportHeader" %>
+<h2><%= ReportTitle %></h2>

@@ -15,10 +15,9 @@ stop
 WEB_PORT=${WEB_PORT:-8080} FCGI_PORT=${FCGI_PORT:-9000} SQL_PORT=${SQL_PORT:-14330}
 ARCWEB_PORT=${ARCWEB_PORT:-8081} SMTP_PORT=${SMTP_PORT:-2525}
 export MONO_IOMAP=all
-[ -n "$NO_BUILD" ] || {
-  dotnet build -v q -nologo "$ROOT/001_Resin/Resin.csproj" >/dev/null
-  dotnet build -v q -nologo "$ROOT/stubs/SqlServer/SqlServer.csproj" >/dev/null
-}
+[ -n "$NO_BUILD" ] || for p in 001_Resin/Resin.csproj stubs/SqlServer/SqlServer.csproj; do
+  dotnet build -v q -nologo "$ROOT/$p" >"$RUN/build.log" 2>&1 || { cat "$RUN/build.log"; exit 1; }
+done
 WEBROOT=$ROOT/001_Resin/src
 if [ "$SQL_PORT$ARCWEB_PORT$SMTP_PORT" != "1433080812525" ] || [ -n "$ESRI_PASSWORD" ]; then
   rm -rf "$RUN/www"; cp -r "$WEBROOT" "$RUN/www"; WEBROOT=$RUN/www

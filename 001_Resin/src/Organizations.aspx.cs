@@ -118,7 +118,7 @@ namespace Resin
 			if (Regex.IsMatch(form["id"], "[0-9]+"))
 			{
 				cmd = SqlClientUtils.CreateUpdateCommand(dt);
-				cmd.Parameters["id"].Value = form["id"].ToString();
+				cmd.Parameters["@id"].Value = form["id"].ToString();
 			}
 			else
 			{
@@ -136,6 +136,7 @@ namespace Resin
 			}
 			cmd.ExecuteNonQuery();
 			conn.Close();
+			dg_CancelCommand(sender, null);
 		}
 
 		private void dg_Command(object source, DataGridCommandEventArgs e)
@@ -145,16 +146,16 @@ namespace Resin
 				actionLabel.Text = "Edit Organization";
 				SqlCommand cmd = new SqlCommand("select * from Organization where id = @id");
 				cmd.Parameters.Add(new SqlParameter("@id", System.Data.SqlDbType.Int));
-				// The first cell holds the row id as text; SQL Server converts it to the int
-				// parameter.
-				cmd.Parameters["@id"].Value = e.Item.Cells[0].Text;
+				// The second cell (after the edit column) holds the row id as text; SQL Server
+				// converts it to the int parameter.
+				cmd.Parameters["@id"].Value = e.Item.Cells[1].Text;
 				cmd.Connection = conn;
 				if (conn.State != ConnectionState.Open)
 				{
 					conn.Open();
 				}
 				SqlDataReader dr = cmd.ExecuteReader();
-				id.Value = e.Item.Cells[0].Text;
+				id.Value = e.Item.Cells[1].Text;
 				WebControlUtils.BindControls(detailPanel.Controls, dr);
 				dr.Close();
 				conn.Close();
@@ -296,7 +297,7 @@ namespace Resin
 				com = SqlClientUtils.CreateUpdateCommand(schema, "resourceTypeId");
 				com.Parameters["@id"].Value = (int)DataGrid1.DataKeys[e.Item.ItemIndex];
 			}
-			SqlClientUtils.BindParameters(com.Parameters, Request.Form);
+			SqlClientUtils.BindParameters(com.Parameters, e.Item.Controls);
 			com.Connection = conn;
 			try
 			{
@@ -371,6 +372,7 @@ namespace Resin
 		private void InitializeComponent()
 		{    
 			this.addNewButton.Click += new System.EventHandler(this.addNewButton_Click);
+			this.Button1.Command += new System.Web.UI.WebControls.CommandEventHandler(this.submitButton_Click);
             this.DataGrid1.ItemCommand += new System.Web.UI.WebControls.DataGridCommandEventHandler(this.dg_Command);
 			this.DataGrid1.DataBinding += new System.EventHandler(this.dg_DataBinding);
 			this.Load += new System.EventHandler(this.Page_Load);

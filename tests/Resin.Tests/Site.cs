@@ -49,6 +49,20 @@ namespace Resin.Tests
 			}
 		}
 
+		/// <summary>
+		/// Adds an active user of organization 1 with the given roles, its password hashed as
+		/// the sign-in page hashes it, and returns its id.
+		/// </summary>
+		public int AddUser(string credName, string password, params int[] roleIds)
+		{
+			string hash = BitConverter.ToString(System.Security.Cryptography.MD5.Create().ComputeHash(Encoding.Unicode.GetBytes(password)));
+			int id = Convert.ToInt32(Scalar("INSERT INTO [User] (name, credName, credPass, organizationId) VALUES (@name, @credName, @credPass, 1); SELECT SCOPE_IDENTITY();",
+				"@name", credName + " Person", "@credName", credName, "@credPass", hash));
+			foreach (int roleId in roleIds)
+				Scalar("INSERT INTO XrefUserRole (userId, roleId) VALUES (@userId, @roleId);", "@userId", id, "@roleId", roleId);
+			return id;
+		}
+
 		public void Dispose()
 		{
 			Bash("RUN_DIR=" + RunDir + " bash start.sh stop");
@@ -103,7 +117,7 @@ namespace Resin.Tests
 
 		public string Get(string path)
 		{
-			return Send(new Uri(new Uri(Url ?? BaseUrl), path).ToString(), null);
+			return Send(new Uri(new Uri(BaseUrl), path).ToString(), null);
 		}
 
 		public Browser Login(string user, string password)

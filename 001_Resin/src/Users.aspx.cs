@@ -66,8 +66,8 @@ namespace Resin
 		protected System.Web.UI.HtmlControls.HtmlTableCell inputRoleCell;
 		protected System.Web.UI.HtmlControls.HtmlTableCell outputRoleCell;
 		protected System.Web.UI.WebControls.Label passwordMessage;
-		protected string defaultRoleText;
-		protected string defaultOutputRoleText;
+		protected string defaultRoleText = "DataEnterer";
+		protected string defaultOutputRoleText = "ExternalVIP";
 		private string userId;
 
 		protected virtual void Page_Load(object sender, System.EventArgs e)

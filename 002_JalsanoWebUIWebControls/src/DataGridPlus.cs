@@ -52,5 +52,24 @@ namespace Jalsano.Web.UI.WebControls
 			}
             base.DataBind();
 		}
+
+		/// <summary>
+		/// Mono's DataGrid saves its control style (Width, ... set after Init) in slot 9 of its view
+		/// state but reads slot 9 back as auto-generated columns, which throws InvalidCastException
+		/// on the postback; the style is loaded here instead.
+		/// </summary>
+		protected override void LoadViewState(object savedState)
+		{
+			object[] pieces = savedState as object[];
+			if (pieces != null && pieces.Length == 11 && pieces[9] != null && Type.GetType("Mono.Runtime") != null)
+			{
+				object style = pieces[9];
+				pieces[9] = null;
+				base.LoadViewState(pieces);
+				((IStateManager)ControlStyle).LoadViewState(style);
+				return;
+			}
+			base.LoadViewState(savedState);
+		}
 	}
 }

@@ -297,7 +297,7 @@ class Conn
 		{
 			case 5: r.B(); ses.Begin(); break;
 			case 7: case 8:
-				{ r.BStr(); int flags = r.B(); if (t == 7) ses.Commit(true); else ses.Rollback(); if ((flags & 1) != 0) { r.B(); ses.Begin(); } break; }
+				{ r.Uni(r.B() / 2); int flags = r.B(); if (t == 7) ses.Commit(true); else ses.Rollback(); if ((flags & 1) != 0) { r.B(); ses.Begin(); } break; } // the name's length is in bytes
 			default: throw new SqlError(50000, "Unsupported transaction request " + t);
 		}
 		ses.W.Done(0xFD, 0, 0, 0);

@@ -204,7 +204,7 @@ namespace Resin.Tests
 
 		public static string Attr(string tag, string name)
 		{
-			Match m = Regex.Match(tag, "\\s" + name + "(?:\\s*=\\s*(?:\"([^\"]*)\"|'([^']*)'|([^\\s>]+)))?(?=[\\s/>])", RegexOptions.IgnoreCase);
+			Match m = Regex.Match(tag, "\\s" + name + "(?:\\s*=\\s*(?:\"([^\"]*)\"|'([^']*)'|([^\\s>]+)))?(?=[\\s/>]|$)", RegexOptions.IgnoreCase);
 			if (!m.Success)
 				return null;
 			return HttpUtility.HtmlDecode(m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Success ? m.Groups[2].Value : m.Groups[3].Value);

@@ -15,9 +15,9 @@ public class AddressFinder : System.Web.Services.Protocols.SoapHttpClientProtoco
     
     /// <remarks/>
     public AddressFinder() {
-        // All calls from this proxy go to this fixed HTTPS endpoint unless Url is changed on the
-        // instance.
-        this.Url = "https://arcweb.esri.com/services/v2/AddressFinder";
+        // All calls from this proxy go to the address in the appSetting named after this class,
+        // else to this fixed HTTPS endpoint, unless Url is changed on the instance.
+        this.Url = System.Configuration.ConfigurationSettings.AppSettings["Resin.ArcWeb_AddressFinder.AddressFinder"] ?? "https://arcweb.esri.com/services/v2/AddressFinder";
     }
     
     /// <summary>

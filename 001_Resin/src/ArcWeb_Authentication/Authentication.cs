@@ -14,9 +14,9 @@ public class Authentication : System.Web.Services.Protocols.SoapHttpClientProtoc
     
     /// <remarks/>
     public Authentication() {
-        // Token requests go to this fixed HTTPS endpoint; the username and password are sent in
-        // the SOAP body.
-        this.Url = "https://arcweb.esri.com/services/v2/Authentication";
+        // Token requests go to the address in the appSetting named after this class, else to this
+        // fixed HTTPS endpoint; the username and password are sent in the SOAP body.
+        this.Url = System.Configuration.ConfigurationSettings.AppSettings["Resin.ArcWeb_Authentication.Authentication"] ?? "https://arcweb.esri.com/services/v2/Authentication";
     }
     
     [System.Web.Services.Protocols.SoapRpcMethodAttribute("getVersion", RequestNamespace="http://arcweb.esri.com/v2", ResponseNamespace="http://arcweb.esri.com/v2")]

@@ -25,11 +25,11 @@ namespace Resin.ArcWeb_Mapping {
     public class MapImage : System.Web.Services.Protocols.SoapHttpClientProtocol {
         
         /// <summary>
-        /// The endpoint is fixed here; set Url after construction to point at another host without
-        /// editing this line.
+        /// The endpoint is the appSetting named after this class, else the fixed address here; set
+        /// Url after construction to point at another host without editing this line.
         /// </summary>
         public MapImage() {
-            this.Url = "https://arcweb.esri.com/services/v2/MapImage";
+            this.Url = System.Configuration.ConfigurationSettings.AppSettings["Resin.ArcWeb_Mapping.MapImage"] ?? "https://arcweb.esri.com/services/v2/MapImage";
         }
         
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("getVersion", RequestNamespace="http://arcweb.esri.com/v2", ResponseNamespace="http://arcweb.esri.com/v2")]

@@ -22,7 +22,7 @@ namespace Resin.ArcWeb_PlaceFinder {
         public PlaceFinder() {
             // Set Url after construction to use another endpoint; this default uses plain http,
             // unlike the mapping proxy.
-            this.Url = "http://arcweb.esri.com/services/v2/PlaceFinder";
+            this.Url = System.Configuration.ConfigurationSettings.AppSettings["Resin.ArcWeb_PlaceFinder.PlaceFinder"] ?? "http://arcweb.esri.com/services/v2/PlaceFinder";
         }
         
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("getVersion", RequestNamespace="http://arcweb.esri.com/v2", ResponseNamespace="http://arcweb.esri.com/v2")]

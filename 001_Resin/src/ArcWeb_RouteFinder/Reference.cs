@@ -19,7 +19,7 @@ namespace Resin.ArcWeb_RouteFinder {
         
         public RouteFinder() {
             // Default endpoint; a caller can overwrite Url before invoking if the service moves.
-            this.Url = "http://arcweb.esri.com/services/v2/RouteFinder";
+            this.Url = System.Configuration.ConfigurationSettings.AppSettings["Resin.ArcWeb_RouteFinder.RouteFinder"] ?? "http://arcweb.esri.com/services/v2/RouteFinder";
         }
         
         [System.Web.Services.Protocols.SoapRpcMethodAttribute("getVersion", RequestNamespace="http://arcweb.esri.com/v2", ResponseNamespace="http://arcweb.esri.com/v2")]

@@ -263,6 +263,8 @@ namespace Resin.admin
 					potMatches.Append(@"\n" + coords.candidates[i].description1);
 				}
 
+				dgLocationInfo.DataSource = coords.candidates;
+				dgLocationInfo.DataBind();
 				this.GetMap(point, token);
 			}
 		}

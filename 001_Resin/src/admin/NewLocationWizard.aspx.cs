@@ -69,7 +69,7 @@ namespace Resin.admin
 		SqlDataReader dr;
 		protected System.Web.UI.WebControls.LinkButton toggleOrgPanel;
 		SqlCommand com;
-		protected string toggleOrgPanelText1;
+		protected string toggleOrgPanelText1 = "or choose an existing organization";
 
 		protected System.Web.UI.HtmlControls.HtmlInputHidden coordFlag;
 		protected System.Web.UI.WebControls.RegularExpressionValidator existingOrganizationIdRegVal;
@@ -87,7 +87,7 @@ namespace Resin.admin
 		protected System.Web.UI.WebControls.RequiredFieldValidator Requiredfieldvalidator1;
 		protected System.Web.UI.WebControls.RequiredFieldValidator credPassReqVal;
 		protected System.Web.UI.WebControls.Label thanksMessageLabel;
-		protected string toggleOrgPanelText2;
+		protected string toggleOrgPanelText2 = "or add a new organization";
 
 		// Some pages need to prevent multiple calls to GetCoords, so we use this flag
 		private bool alreadyGotCoords = false;

@@ -120,6 +120,8 @@ namespace Resin.admin
 				myMessage.Bcc = System.Configuration.ConfigurationSettings.AppSettings["defaultBccEmail"];
 			}
 			System.Web.Mail.SmtpMail.SmtpServer = System.Configuration.ConfigurationSettings.AppSettings["smtpServerName"];
+			// Mono's SmtpMail connects to port 25 unless the message names the port: use the one of <system.net><mailSettings>.
+			myMessage.Fields["http://schemas.microsoft.com/cdo/configuration/smtpserverport"] = ((System.Net.Configuration.SmtpSection)ConfigurationManager.GetSection("system.net/mailSettings/smtp")).Network.Port;
 			
 			// With a test query string, one message listing the location ids and addresses goes to
 			// a fixed address instead of the contacts.

@@ -48,7 +48,7 @@ namespace Resin.admin
 		protected string deleteConfirmMessage;
 		
 		protected Button addNewButton;
-		protected String newDefaultCode;
+		protected String newDefaultCode = "";
 		protected String newDefaultName;
 		protected String newDefaultAbbreviation;
 		
@@ -132,6 +132,16 @@ namespace Resin.admin
 				dg.EditItemIndex = -1;
 				ShowColumns();
 				BindData();
+			} 
+			catch(SqlException e2) 
+			{
+				if (e2.Number == 2627)
+					message.Text = "ERROR: A record already exists with the same primary key";
+				else
+					message.Text = "ERROR #" + e2.Number + " - " + e2.Message;
+				message.Style["color"] = "red";
+				if(Request.Form["addNew"] != null)
+					this.RegisterHiddenField("addNew","1");
 			} 
 			finally 
 			{

@@ -208,6 +208,7 @@ namespace Resin.analysis
 
 		private void submitButton_Click(object sender, System.EventArgs e) 
 		{
+			if (!Page.IsValid) return;
 			configurePanel.Visible = false;
 			displayPanel.Visible = true;
 			BindData();

@@ -242,6 +242,7 @@ namespace Resin.analysis
 
 		private void submitButton_Click(object sender, EventArgs e)
 		{
+			if (!Page.IsValid) return;
 			configurePanel.Visible = false;
 			displayPanel.Visible = true;
 

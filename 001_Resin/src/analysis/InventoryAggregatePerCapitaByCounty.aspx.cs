@@ -198,6 +198,7 @@ namespace Resin.analysis
 		#region event handlers
 		private void submitButton_Click(object sender, System.EventArgs e)
 		{
+			if (!Page.IsValid) return;
 			displayPanel.Visible = true;
 			configurePanel.Visible = false;
 			BindData();

@@ -35,7 +35,7 @@ namespace Resin.analysis
 		protected System.Web.UI.WebControls.Repeater resourceRepeater;
 		protected System.Web.UI.WebControls.Label countyNames;
 		protected System.Web.UI.WebControls.Label radiusLabel;
-		protected string noResultsMessage;
+		protected string noResultsMessage = "No locations found.";
 
 		private System.Data.SqlClient.SqlCommand com;
 		private System.Data.SqlClient.SqlDataAdapter  sda;

@@ -87,11 +87,11 @@ namespace Resin.analysis
 				count++;
 			}
 
-			if (so.IsAdmin)
+			if (so.IsAdmin || so.HighestOutputPrivilege >= OutputPrivilege.SeniorPlanner)
 			{
 				com.CommandText = "SelectLocationsInList";
 			}
-			else if (so.HighestInputPrivilege == InputPrivilege.DataEnterer || so.HighestInputPrivilege == InputPrivilege.DataManager)
+			else
 			{
 				com.CommandText = "SelectLocationsInListByOrganization";
 				com.Parameters.Add("@organizationId", (object)so.OrganizationId);

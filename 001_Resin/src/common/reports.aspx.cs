@@ -35,8 +35,8 @@ namespace Resin.common {
 		private int displayOrderCellIndex;
 		private int editCommandCellIndex;
 
-		protected string htmlLinkText;
-		protected string excelLinkText;
+		protected string htmlLinkText = "HTML";
+		protected string excelLinkText = "Excel";
 
 		#endregion
 	

@@ -253,6 +253,8 @@ namespace Resin.dataentry{
 			if(e.CommandName == "submit") {
 				//do the submit here!
 				submitButton_Click(sender, e);
+				// A validator went off: the editor stays open, not rebound, so its message shows.
+				if(!this.Page.IsValid) return;
 				//that was fun, lets go back to normal
 				dg.EditItemIndex = -1;
 			}

@@ -18,31 +18,25 @@ namespace Jalsano.Data.SqlClient
 	{
 		public static DataTable GetSchemaTable(string tableName, SqlConnection conn)
 		{
-			return GetSchemaTable(tableName, conn, true);
+			return GetSchemaTable(tableName, conn, false);
 		}
 
 		/// <summary>
-		/// Reads the schema of a table; keyInfo asks for the key columns too.
+		/// Reads the schema of a table, with its key columns, opening the connection if needed;
+		/// closeConnection closes it afterwards, else it is left open for the command that follows.
 		/// </summary>
-		public static DataTable GetSchemaTable(string tableName, SqlConnection conn, bool keyInfo)
+		public static DataTable GetSchemaTable(string tableName, SqlConnection conn, bool closeConnection)
 		{
-			bool wasClosed = conn.State != ConnectionState.Open;
-			if (wasClosed)
+			if (conn.State != ConnectionState.Open)
 				conn.Open();
-			try
+			SqlCommand com = new SqlCommand("SELECT * FROM [" + tableName + "];", conn);
+			using (SqlDataReader dr = com.ExecuteReader(CommandBehavior.SchemaOnly | CommandBehavior.KeyInfo))
 			{
-				SqlCommand com = new SqlCommand("SELECT * FROM [" + tableName + "];", conn);
-				using (SqlDataReader dr = com.ExecuteReader(keyInfo ? CommandBehavior.SchemaOnly | CommandBehavior.KeyInfo : CommandBehavior.SchemaOnly))
-				{
-					DataTable dt = dr.GetSchemaTable();
-					dt.TableName = tableName;
-					return dt;
-				}
-			}
-			finally
-			{
-				if (wasClosed)
+				DataTable dt = dr.GetSchemaTable();
+				dt.TableName = tableName;
+				if (closeConnection)
 					conn.Close();
+				return dt;
 			}
 		}
 
@@ -116,15 +110,29 @@ namespace Jalsano.Data.SqlClient
 
 		/// <summary>
 		/// Gives each parameter that holds no value yet the form field of its column's name;
-		/// a missing or empty field is NULL, except for bit columns, where it is false.
+		/// a missing or empty field is NULL, except for bit columns, where it is false. A server
+		/// control in a grid row posts under its unique ID (grid$ctl03$name), so a field whose name
+		/// ends with $name or :name counts when there is none named exactly so.
 		/// </summary>
 		public static void BindParameters(SqlParameterCollection parameters, NameValueCollection form)
 		{
 			foreach (SqlParameter p in parameters)
 			{
 				if (p.Value == null)
-					p.Value = ToValue(p, form[p.ParameterName.TrimStart('@')]);
+					p.Value = ToValue(p, FormValue(form, p.ParameterName.TrimStart('@')));
 			}
+		}
+
+		private static string FormValue(NameValueCollection form, string name)
+		{
+			if (form[name] != null)
+				return form[name];
+			foreach (string key in form.AllKeys)
+			{
+				if (key != null && (key.EndsWith("$" + name) || key.EndsWith(":" + name)))
+					return form[key];
+			}
+			return null;
 		}
 
 		/// <summary>

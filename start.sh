@@ -3,7 +3,7 @@
 # site's address: the SQL Server stand-in (stubs/SqlServer) with the database script, the map
 # service stand-in (stubs/ArcWeb), the mail receiver (stubs/mail), fastcgi-mono-server4 and nginx.
 # Settings: RUN_DIR (state, logs, pids; default ./run), WEB_PORT, FCGI_PORT, SQL_PORT, ARCWEB_PORT,
-# SMTP_PORT, ESRI_PASSWORD. Ports other than Web.config's make a copy of the web root in RUN_DIR
+# SMTP_PORT, ESRI_PASSWORD, USE_ESRI (true/false). Ports other than Web.config's make a copy of the web root in RUN_DIR
 # with its settings pointed at them. `start.sh stop` stops what RUN_DIR's pids name.
 set -e
 ROOT=$(cd "$(dirname "$0")" && pwd)
@@ -19,11 +19,12 @@ export MONO_IOMAP=all
   dotnet build -v q -nologo "$ROOT/$p" >"$RUN/build.log" 2>&1 || { cat "$RUN/build.log"; exit 1; }
 done
 WEBROOT=$ROOT/001_Resin/src
-if [ "$SQL_PORT$ARCWEB_PORT$SMTP_PORT" != "1433080812525" ] || [ -n "$ESRI_PASSWORD" ]; then
+if [ "$SQL_PORT$ARCWEB_PORT$SMTP_PORT" != "1433080812525" ] || [ -n "$ESRI_PASSWORD$USE_ESRI" ]; then
   rm -rf "$RUN/www"; cp -r "$WEBROOT" "$RUN/www"; WEBROOT=$RUN/www
   sed -i -e "s/127.0.0.1,14330/127.0.0.1,$SQL_PORT/g" -e "s/127.0.0.1:8081/127.0.0.1:$ARCWEB_PORT/g" \
     -e "s/port=\"2525\"/port=\"$SMTP_PORT\"/" "$WEBROOT/Web.config"
   [ -z "$ESRI_PASSWORD" ] || sed -i "s/key=\"password\" value=\"[^\"]*\"/key=\"password\" value=\"$ESRI_PASSWORD\"/" "$WEBROOT/Web.config"
+  [ -z "$USE_ESRI" ] || sed -i "s/key=\"useEsri\" value=\"[^\"]*\"/key=\"useEsri\" value=\"$USE_ESRI\"/" "$WEBROOT/Web.config"
 fi
 mkdir -p "$RUN/db" "$RUN/mail" "$RUN/nginx"
 wait_port() { for i in $(seq 1 150); do (echo >/dev/tcp/127.0.0.1/$1) 2>/dev/null && return 0; sleep 0.2; done; echo "port $1 did not open" >&2; return 1; }

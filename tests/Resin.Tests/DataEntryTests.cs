@@ -43,19 +43,9 @@ namespace Resin.Tests
 		{
 			b.Get("Locations.aspx");
 			b.Submit("resultsPerPage", "-1", "filterButton", "Filter");
-			string row = Regex.Match(b.Html, "<tr[^>]*>(?:(?!</tr>).)*" + Regex.Escape(location) + "(?:(?!</tr>).)*</tr>", RegexOptions.Singleline).Value;
-			b.PostBack(Link(row, "inventory"));
+			b.PostBack(b.Link("inventory", location));
 			Assert.Contains("Inventory of " + location, b.Html);
-			b.PostBack(Link(b, resourceType));
-		}
-
-		/// <summary>The postback target of the link with this text.</summary>
-		static string Link(Browser b, string text) { return Link(b.Html, text); }
-		static string Link(string html, string text)
-		{
-			Match m = Regex.Match(html, "__doPostBack\\(&#39;([^&]*)&#39;,&#39;&#39;\\)\">" + Regex.Escape(text) + "</a>");
-			Assert.True(m.Success, "no link " + text);
-			return m.Groups[1].Value;
+			b.PostBack(b.Link(resourceType));
 		}
 
 		/// <summary>Form name of the value input of a resource and data descriptor in the open editor.</summary>
@@ -101,7 +91,7 @@ namespace Resin.Tests
 			// 1 of 3 quantities (33.3%) and 1 of 6 emergency values (16.7%) are entered.
 			Assert.Matches("Medical Equipment</a></td><td>33.3%</td><td>16.7%</td>", b.Html);
 
-			b.PostBack(Link(b, "Medical Equipment"));
+			b.PostBack(b.Link("Medical Equipment"));
 			Assert.Equal("5", Shown(b, ventilators));
 			Assert.Equal("3", Shown(b, defibrillators));
 
@@ -146,7 +136,7 @@ namespace Resin.Tests
 			// Non-emergency: 2 capacities + 1 operational of 2 x 2; emergency: 1 occupied of 2.
 			Assert.Matches("Shelter Facilities</a></td><td>75%</td><td>50%</td>", b.Html);
 
-			b.PostBack(Link(b, "Shelter Facilities"));
+			b.PostBack(b.Link("Shelter Facilities"));
 			Assert.Equal("1", Shown(b, Field(b, 6, 1007)));
 			Assert.Equal("", Shown(b, Field(b, 6, 1006)));
 		}

@@ -3,7 +3,6 @@ using System.Globalization;
 using System.IO;
 using System.Text.RegularExpressions;
 using System.Threading;
-using System.Web;
 using Xunit;
 
 namespace Resin.Tests
@@ -16,11 +15,6 @@ namespace Resin.Tests
 	{
 		readonly SiteFixture site;
 		public MapTests(SiteFixture site) { this.site = site; }
-
-		public static string Text(string html)
-		{
-			return Regex.Replace(HttpUtility.HtmlDecode(Regex.Replace(html, "<script.*?</script>|<[^>]*>", " ", RegexOptions.Singleline)), "\\s+", " ");
-		}
 
 		/// <summary>An output user (response director) on the reports page, following a map report's link.</summary>
 		Browser OpenReport(string fileName)
@@ -51,14 +45,13 @@ namespace Resin.Tests
 			Assert.Equal(-70.946, Convert.ToDouble(site.Scalar("SELECT longitude FROM County WHERE name = 'Essex'")));
 			Assert.Equal(-71.256, Convert.ToDouble(site.Scalar("SELECT minX FROM County WHERE name = 'Essex'")));
 			Assert.Equal(42.887, Convert.ToDouble(site.Scalar("SELECT maxY FROM County WHERE name = 'Essex'")));
-			Assert.DoesNotContain("ESRI messages", Text(new Browser(site.BaseUrl).Login("admin", "admin").Html));
+			Assert.DoesNotContain("ESRI messages", Browser.Text(new Browser(site.BaseUrl).Login("admin", "admin").Html));
 		}
 
 		[Fact]
 		public void CoordinatesButtonTakesTheAddressFindersMatchOrAsksForAZipCode()
 		{
-			Browser b = new Browser(site.BaseUrl).Login("admin", "admin");
-			b.Get(site.BaseUrl + "admin/NewLocationWizard.aspx");
+			Browser b = site.Admin("admin/NewLocationWizard.aspx");
 			b.Submit("address", "1 Main Street", "cityId", "2", "stateId", "1", "zipCode", "02139", "getCoordsButton", "get coordinates");
 			Assert.Contains("confirmaddress('1 Main Street\\nCambridge\\nMassachusetts 02139', '1 Main Street\\n Cambridge\\n Massachusetts\\n 02139', '-71.1029', '42.3641');", b.Html);
 			// Boston without a zip code: the address finder has several matches, one per zip code.
@@ -70,11 +63,10 @@ namespace Resin.Tests
 		[Fact]
 		public void EsriTestPageShowsALocationsAddressMatchAndMap()
 		{
-			Browser b = new Browser(site.BaseUrl).Login("admin", "admin");
-			b.Get(site.BaseUrl + "admin/EsriTest.aspx");
+			Browser b = site.Admin("admin/EsriTest.aspx");
 			b.PostBack("location", "", "location", "1");
 			Assert.Contains("value=\"55 Fruit Street\"", b.Html);
-			string text = Text(b.Submit("location", "1", "getCoordsButton", "get coordinates"));
+			string text = Browser.Text(b.Submit("location", "1", "getCoordsButton", "get coordinates"));
 			Assert.Contains("ESRI x, y: -71.0651 , 42.3578", text);
 			Assert.Contains("55 Fruit Street, Boston, Massachusetts, 02108 -71.0651 42.3578 100 ZIP", text);
 			Assert.Matches("<img id=\"mapImage\" src=\"http://127.0.0.1:\\d+/images/map-\\w+.png\\?width=1000&amp;height=1000\"", b.Html);
@@ -89,7 +81,7 @@ namespace Resin.Tests
 			string name = AddShelter(6, 137);
 			Browser b = OpenReport("InventoryWithinRadiusMap.aspx");
 			b.PostBack("resourceId", "", "resourceId", "6");
-			string text = Text(b.Submit("resourceId", "6", "dataDescriptorId", "1002", "cityId", "4", "distance", "5", "demographicVariable", "", "getMapButton", "get map"));
+			string text = Browser.Text(b.Submit("resourceId", "6", "dataDescriptorId", "1002", "cityId", "4", "distance", "5", "demographicVariable", "", "getMapButton", "get map"));
 			Assert.Contains("Center point: Quincy - lat/long: 42.2529/-71.0023", text);
 			Assert.Matches("Total capacity .*0\\.2 \\d+\\. " + name + " 1 Test Way Quincy Norfolk 137", text);
 			Assert.Matches("javascript:OpenDirectionsWindow\\(\\d+,42.2529,-71.0023\\);\">" + name, b.Html);
@@ -105,7 +97,7 @@ namespace Resin.Tests
 			AddShelter(7, 90);
 			Browser b = OpenReport("InventoryAggregateByCountyMap.aspx");
 			b.PostBack("resourceId", "", "resourceId", "7");
-			string text = Text(b.Submit("resourceId", "7", "dataDescriptorId", "1002", "getMapButton", "get map"));
+			string text = Browser.Text(b.Submit("resourceId", "7", "dataDescriptorId", "1002", "getMapButton", "get map"));
 			decimal max = 0;
 			foreach (string county in new[] { "Essex", "Middlesex", "Norfolk", "Suffolk" })
 			{
@@ -123,7 +115,7 @@ namespace Resin.Tests
 		public void DirectionsToALocationGiveTheRoutesLegsAndMap()
 		{
 			Browser b = new Browser(site.BaseUrl).Login("admin", "admin");
-			string text = Text(b.Get(site.BaseUrl + "analysis/Directions.aspx?locationId=1&x=-71.0023&y=42.2529"));
+			string text = Browser.Text(b.Get(site.BaseUrl + "analysis/Directions.aspx?locationId=1&x=-71.0023&y=42.2529"));
 			Match m = Regex.Match(text, "Directions to Boston General Hospital Total distance: ([\\d.]+) mi Total time: \\d+ min From Starting Point to Boston General Hospital "
 				+ "1\\. Start at Starting Point, 42.2529, -71.0023 2\\. Go north, ([\\d.]+) mi 3\\. Go west, ([\\d.]+) mi 4\\. Arrive at Boston General Hospital, ([\\d.]+) mi");
 			Assert.True(m.Success, text);
@@ -140,35 +132,46 @@ namespace Resin.Tests
 	}
 
 	/// <summary>
-	/// Application_Start's branches: a sign-in fault; then, with the right password and new counties
-	/// without coordinates, one the place finder does not know and one it finds several places for.
+	/// Counties without coordinates that the place finder does not know, or finds several places for.
 	/// </summary>
-	public class MapStartTests : IClassFixture<WrongEsriPasswordFixture>
+	public class UnknownCountiesFixture : SiteFixture
 	{
-		readonly SiteFixture site;
-		public MapStartTests(WrongEsriPasswordFixture site) { this.site = site; }
+		protected override void BeforeFirstRequest()
+		{
+			Scalar("INSERT INTO County (name, code, stateId, population) VALUES ('Atlantis', '25998', 1, 100);");
+			Scalar("INSERT INTO County (name, code, stateId, population) VALUES ('Hamp', '25999', 1, 100);");
+		}
+	}
+
+	/// <summary>
+	/// Application_Start's branches: a sign-in fault; a county the place finder does not know and
+	/// one it finds several places for.
+	/// </summary>
+	public class MapStartTests : IClassFixture<WrongEsriPasswordFixture>, IClassFixture<UnknownCountiesFixture>
+	{
+		readonly SiteFixture wrongPassword, unknownCounties;
+		public MapStartTests(WrongEsriPasswordFixture wrongPassword, UnknownCountiesFixture unknownCounties)
+		{
+			this.wrongPassword = wrongPassword;
+			this.unknownCounties = unknownCounties;
+		}
 
 		[Fact]
-		public void StartShowsTheSignInFaultAndThePlaceFindersMisses()
+		public void StartShowsTheSignInFault()
 		{
 			Assert.Contains("ESRI messages: Authentication failed: invalid user name or password for \"resin\".",
-				MapTests.Text(new Browser(site.BaseUrl).Login("admin", "admin").Html));
+				Browser.Text(new Browser(wrongPassword.BaseUrl).Login("admin", "admin").Html));
+		}
 
-			site.Scalar("INSERT INTO County (name, code, stateId, population) VALUES ('Atlantis', '25998', 1, 100);");
-			site.Scalar("INSERT INTO County (name, code, stateId, population) VALUES ('Hamp', '25999', 1, 100);");
-			string config = Path.Combine(site.RunDir, "www", "Web.config");
-			// Written aside and moved over it, so the restart it causes never reads a half-written file.
-			File.WriteAllText(config + ".new", File.ReadAllText(config).Replace("value=\"wrong\"", "value=\"resin\""));
-			File.Replace(config + ".new", config, null);
-			string text = "";
-			for (int i = 0; i < 20 && !text.Contains("no match"); i++, Thread.Sleep(1000))
-				text = MapTests.Text(new Browser(site.BaseUrl).Login("admin", "admin").Html);
+		[Fact]
+		public void StartShowsThePlaceFindersMisses()
+		{
+			string text = Browser.Text(new Browser(unknownCounties.BaseUrl).Login("admin", "admin").Html);
 			Assert.Contains("ESRI messages: ESRI found no match for 'Atlantis County, Massachusetts'", text);
-			Assert.DoesNotContain("Authentication failed", text);
 			// "Hamp" matches Hampden and Hampshire counties; Application_Start asks for one candidate and takes the best.
 			Assert.DoesNotContain("multiple matches", text);
-			Assert.Equal(42.135, Convert.ToDouble(site.Scalar("SELECT latitude FROM County WHERE name = 'Hamp'")));
-			Assert.Equal(-72.631, Convert.ToDouble(site.Scalar("SELECT longitude FROM County WHERE name = 'Hamp'")));
+			Assert.Equal(42.135, Convert.ToDouble(unknownCounties.Scalar("SELECT latitude FROM County WHERE name = 'Hamp'")));
+			Assert.Equal(-72.631, Convert.ToDouble(unknownCounties.Scalar("SELECT longitude FROM County WHERE name = 'Hamp'")));
 		}
 	}
 }

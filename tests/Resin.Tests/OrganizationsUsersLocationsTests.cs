@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text.RegularExpressions;
 using System.Threading;
-using System.Web;
 using Xunit;
 
 namespace Resin.Tests
@@ -16,64 +15,6 @@ namespace Resin.Tests
 	{
 		readonly SiteFixture site;
 		public OrganizationsUsersLocationsTests(SiteFixture site) { this.site = site; }
-
-		Browser Admin(string page)
-		{
-			Browser b = new Browser(site.BaseUrl).Login("admin", "admin");
-			b.Get(site.BaseUrl + page);
-			return b;
-		}
-
-		/// <summary>The grid row holding the text.</summary>
-		internal static string Row(Browser b, string text)
-		{
-			foreach (Match m in Regex.Matches(b.Html, "<tr[^>]*>.*?</tr>", RegexOptions.Singleline))
-				if (m.Value.Contains(text))
-					return m.Value;
-			throw new Exception("no row " + text + " in " + b.Url);
-		}
-
-		/// <summary>The postback target of the link with the text, in the row holding rowText or in the page.</summary>
-		internal static string Link(Browser b, string rowText, string linkText)
-		{
-			Match m = Regex.Match(rowText == null ? b.Html : Row(b, rowText), "__doPostBack\\(&#39;([^&]*)&#39;,&#39;&#39;\\)\"?>" + linkText + "</a>");
-			if (!m.Success)
-				throw new Exception("no link " + linkText + " in " + b.Url);
-			return m.Groups[1].Value;
-		}
-
-		internal static string Field(Browser b, string rowText, string id)
-		{
-			return Regex.Match(Row(b, rowText), "name=\"([^\"]*\\$" + id + ")\"").Groups[1].Value;
-		}
-
-		/// <summary>
-		/// Posts the form with each list's selected option by its value, then the given fields.
-		/// </summary>
-		internal static string Submit(Browser b, params string[] nameValues)
-		{
-			List<string> all = new List<string>();
-			foreach (Match m in Regex.Matches(b.Html, "<select[^>]*name=\"([^\"]*)\"[^>]*>(.*?)</select>", RegexOptions.Singleline))
-			{
-				Match o = Regex.Match(m.Groups[2].Value, "<option selected=\"selected\" value=\"([^\"]*)\"");
-				if (o.Success)
-					all.AddRange(new[] { m.Groups[1].Value, HttpUtility.HtmlDecode(o.Groups[1].Value) });
-			}
-			all.AddRange(nameValues);
-			return b.Submit(all.ToArray());
-		}
-
-		internal static string PostBack(Browser b, string target, params string[] nameValues)
-		{
-			List<string> all = new List<string> { "__EVENTTARGET", target, "__EVENTARGUMENT", "" };
-			all.AddRange(nameValues);
-			return Submit(b, all.ToArray());
-		}
-
-		int Count(string sql, params object[] nameValues)
-		{
-			return Convert.ToInt32(site.Scalar(sql, nameValues));
-		}
 
 		int AddLocation(string name, int organizationId, int countyId = 4)
 		{
@@ -90,38 +31,38 @@ namespace Resin.Tests
 		[Fact]
 		public void OrganizationIsAddedAndEditedInTheGrid()
 		{
-			Browser b = Admin("Organizations.aspx");
+			Browser b = site.Admin("Organizations.aspx");
 			b.Submit("addNewButton", "Add new");
-			PostBack(b, Link(b, "save new", "save new"), Field(b, "save new", "name"), "0 Grid Org", Field(b, "save new", "isResourceOwner"), "False");
-			Assert.Contains("0 Grid Org", Row(b, "0 Grid Org"));
-			Assert.Equal(1, Count("SELECT COUNT(*) FROM Organization WHERE name = '0 Grid Org' AND isResourceOwner = 0"));
-			PostBack(b, Link(b, "0 Grid Org", "edit"));
-			PostBack(b, Link(b, "update", "update"), Field(b, "update", "name"), "0 Grid Org Renamed");
+			b.PostBack(b.Link("save new", "save new"), "", b.Field("name", "save new"), "0 Grid Org", b.Field("isResourceOwner", "save new"), "False");
+			Assert.Contains("0 Grid Org", b.Row("0 Grid Org"));
+			Assert.Equal(1, site.Count("SELECT COUNT(*) FROM Organization WHERE name = '0 Grid Org' AND isResourceOwner = 0"));
+			b.PostBack(b.Link("edit", "0 Grid Org"));
+			b.PostBack(b.Link("update", "update"), "", b.Field("name", "update"), "0 Grid Org Renamed");
 			Assert.Contains("0 Grid Org Renamed", b.Html);
-			Assert.Equal(1, Count("SELECT COUNT(*) FROM Organization WHERE name = '0 Grid Org Renamed'"));
+			Assert.Equal(1, site.Count("SELECT COUNT(*) FROM Organization WHERE name = '0 Grid Org Renamed'"));
 		}
 
 		[Fact]
 		public void OrganizationIsAddedAndEditedInTheDetailPanel()
 		{
-			Browser b = Admin("Organizations.aspx");
+			Browser b = site.Admin("Organizations.aspx");
 			b.Submit("id", "", "name", "0 Panel Org", "isDataEnterer", "False", "Button1", "Save");
-			Assert.Contains("False", Row(b, "0 Panel Org"));
-			PostBack(b, Link(b, "0 Panel Org", "edit below"));
+			Assert.Contains("False", b.Row("0 Panel Org"));
+			b.PostBack(b.Link("edit below", "0 Panel Org"));
 			Assert.Contains("Edit Organization", b.Html);
 			b.Submit("name", "0 Panel Org Renamed", "Button1", "Save");
-			Assert.Contains("edit below", Row(b, "0 Panel Org Renamed"));
-			Assert.Equal(1, Count("SELECT COUNT(*) FROM Organization WHERE name = '0 Panel Org Renamed' AND isDataEnterer = 0"));
+			Assert.Contains("edit below", b.Row("0 Panel Org Renamed"));
+			Assert.Equal(1, site.Count("SELECT COUNT(*) FROM Organization WHERE name = '0 Panel Org Renamed' AND isDataEnterer = 0"));
 		}
 
 		[Fact]
 		public void OrganizationIsDeleted()
 		{
 			AddOrganization("0 Doomed Org");
-			Browser b = Admin("Organizations.aspx");
-			PostBack(b, Link(b, "0 Doomed Org", "delete"));
+			Browser b = site.Admin("Organizations.aspx");
+			b.PostBack(b.Link("delete", "0 Doomed Org"));
 			Assert.DoesNotContain("0 Doomed Org", b.Html);
-			Assert.Equal(0, Count("SELECT COUNT(*) FROM Organization WHERE name = '0 Doomed Org'"));
+			Assert.Equal(0, site.Count("SELECT COUNT(*) FROM Organization WHERE name = '0 Doomed Org'"));
 		}
 
 		[Fact]
@@ -129,21 +70,21 @@ namespace Resin.Tests
 		{
 			for (int i = 0; i < 11; i++)
 				AddOrganization("zz Paged Org " + i.ToString("00"));
-			Browser b = Admin("Organizations.aspx");
+			Browser b = site.Admin("Organizations.aspx");
 			Assert.DoesNotContain("zz Paged Org 10", b.Html);
-			PostBack(b, Link(b, null, "2"));
+			b.PostBack(b.Link("2"));
 			Assert.Contains("zz Paged Org 10", b.Html);
 		}
 
 		[Fact]
 		public void OrganizationMistakesShowTheirMessages()
 		{
-			Browser b = Admin("Organizations.aspx");
+			Browser b = site.Admin("Organizations.aspx");
 			b.Submit("addNewButton", "Add new");
-			PostBack(b, Link(b, "save new", "save new"), Field(b, "save new", "name"), "State Emergency Management Agency");
+			b.PostBack(b.Link("save new", "save new"), "", b.Field("name", "save new"), "State Emergency Management Agency");
 			Assert.Contains("ERROR: A record already exists with the same primary key", b.Html);
 			b.Get("Organizations.aspx");
-			PostBack(b, Link(b, "State Emergency Management Agency", "delete"));
+			b.PostBack(b.Link("delete", "State Emergency Management Agency"));
 			Assert.Contains("ERROR: Cannot delete this Organization as it is referenced by at least one location.", b.Html);
 		}
 
@@ -159,11 +100,11 @@ namespace Resin.Tests
 		[Fact]
 		public void AdminAddsUserWithRolesAndPassword()
 		{
-			Browser b = Admin("Users.aspx");
+			Browser b = site.Admin("Users.aspx");
 			b.Submit("addNewButton", "Add new user");
-			Submit(b, NewUser("newmanager", "email", "nm@example.org", "roleId", "1003", "outputRoleId", "1009"));
-			Assert.Contains("ResponseDirector", Row(b, "newmanager Person"));
-			Assert.Equal(4, Count("SELECT COUNT(*) FROM XrefUserRole x JOIN [User] u ON u.id = x.userId WHERE u.credName = 'newmanager' AND x.roleId IN (1003, 1004, 1009, 1010)"));
+			b.Submit(NewUser("newmanager", "email", "nm@example.org", "roleId", "1003", "outputRoleId", "1009"));
+			Assert.Contains("ResponseDirector", b.Row("newmanager Person"));
+			Assert.Equal(4, site.Count("SELECT COUNT(*) FROM XrefUserRole x JOIN [User] u ON u.id = x.userId WHERE u.credName = 'newmanager' AND x.roleId IN (1003, 1004, 1009, 1010)"));
 			Assert.EndsWith("/manager/default.aspx", new Browser(site.BaseUrl).Login("newmanager", "pw").Url);
 		}
 
@@ -171,11 +112,11 @@ namespace Resin.Tests
 		public void EditingUserWithBlankPasswordKeepsIt()
 		{
 			site.AddUser("edited", "old", 1004);
-			Browser b = Admin("Users.aspx");
-			PostBack(b, Link(b, "edited Person", "edit"));
+			Browser b = site.Admin("Users.aspx");
+			b.PostBack(b.Link("edit", "edited Person"));
 			Assert.Contains("value=\"edited\"", b.Html);
-			Submit(b, "telephone", "555-0199", "Button1", "Save");
-			Assert.Contains("555-0199", Row(b, "edited Person"));
+			b.Submit("telephone", "555-0199", "Button1", "Save");
+			Assert.Contains("555-0199", b.Row("edited Person"));
 			Assert.EndsWith("/dataentry/default.aspx", new Browser(site.BaseUrl).Login("edited", "old").Url);
 		}
 
@@ -183,23 +124,23 @@ namespace Resin.Tests
 		public void DeactivatedUserLeavesTheListAndCannotSignIn()
 		{
 			site.AddUser("leaving", "pw", 1004);
-			Browser b = Admin("Users.aspx");
-			PostBack(b, Link(b, "leaving Person", "deactivate"));
+			Browser b = site.Admin("Users.aspx");
+			b.PostBack(b.Link("deactivate", "leaving Person"));
 			Assert.DoesNotContain("leaving Person", b.Html);
-			Assert.Equal(0, Count("SELECT COUNT(*) FROM [User] WHERE credName = 'leaving' AND isActiveRecord = 1"));
+			Assert.Equal(0, site.Count("SELECT COUNT(*) FROM [User] WHERE credName = 'leaving' AND isActiveRecord = 1"));
 			Assert.EndsWith("/login.aspx", new Browser(site.BaseUrl).Login("leaving", "pw").Url);
 		}
 
 		[Fact]
 		public void UserFormMistakesShowTheirMessages()
 		{
-			Browser b = Admin("Users.aspx");
+			Browser b = site.Admin("Users.aspx");
 			b.Submit("addNewButton", "Add new user");
-			Submit(b, NewUser("", "name", "", "credPass2", "other"));
+			b.Submit(NewUser("", "name", "", "credPass2", "other"));
 			Assert.Contains("Please enter the user", b.Html);
 			Assert.Contains("Please enter a user name.", b.Html);
 			Assert.Contains("The password does not match the password typed again.", b.Html);
-			Submit(b, NewUser("admin"));
+			b.Submit(NewUser("admin"));
 			Assert.Contains("ERROR: That username already exists. Please choose another.", b.Html);
 		}
 
@@ -217,13 +158,13 @@ namespace Resin.Tests
 			Assert.DoesNotContain(">Organization<", b.Html);
 			b.Submit("addNewButton", "Add new user");
 			Assert.DoesNotContain("name=\"roleId\"", b.Html);
-			Submit(b, NewUser("orgenterer", "organizationId", org.ToString()));
-			Assert.Contains("DataEnterer", Row(b, "orgenterer Person"));
+			b.Submit(NewUser("orgenterer", "organizationId", org.ToString()));
+			Assert.Contains("DataEnterer", b.Row("orgenterer Person"));
 			b.Get("Locations.aspx");
 			Assert.Contains("Locations for Manager Org", b.Html);
 			Assert.Contains("Manager Org Shelter", b.Html);
 			Assert.DoesNotContain("Boston General Hospital", b.Html);
-			Submit(b, "reportButton", "Location report");
+			b.Submit("reportButton", "Location report");
 			Assert.EndsWith("/analysis/LocationList.aspx", b.Url);
 		}
 
@@ -232,17 +173,17 @@ namespace Resin.Tests
 		[Fact]
 		public void LocationIsAddedEditedAndDeleted()
 		{
-			Browser b = Admin("Locations.aspx");
-			Submit(b, "addNewButton", "Add new location");
-			Submit(b, "name", "Added Shelter", "locationTypeId", "3", "countyId", "3", "resourceOwnerOrganizationId", "1", "isActive", "True", "Button1", "Save");
-			Assert.Contains("Norfolk", Row(b, "Added Shelter"));
-			PostBack(b, Link(b, "Added Shelter", "edit"));
+			Browser b = site.Admin("Locations.aspx");
+			b.Submit("addNewButton", "Add new location");
+			b.Submit("name", "Added Shelter", "locationTypeId", "3", "countyId", "3", "resourceOwnerOrganizationId", "1", "isActive", "True", "Button1", "Save");
+			Assert.Contains("Norfolk", b.Row("Added Shelter"));
+			b.PostBack(b.Link("edit", "Added Shelter"));
 			Assert.Contains("value=\"Added Shelter\"", b.Html);
-			Submit(b, "contactName", "Shelter Chief", "Button1", "Save");
-			Assert.Contains("Shelter Chief", Row(b, "Added Shelter"));
-			PostBack(b, Link(b, "Added Shelter", "delete"));
+			b.Submit("contactName", "Shelter Chief", "Button1", "Save");
+			Assert.Contains("Shelter Chief", b.Row("Added Shelter"));
+			b.PostBack(b.Link("delete", "Added Shelter"));
 			Assert.DoesNotContain("Added Shelter", b.Html);
-			Assert.Equal(0, Count("SELECT COUNT(*) FROM Location WHERE name = 'Added Shelter'"));
+			Assert.Equal(0, site.Count("SELECT COUNT(*) FROM Location WHERE name = 'Added Shelter'"));
 		}
 
 		[Fact]
@@ -250,32 +191,32 @@ namespace Resin.Tests
 		{
 			for (int i = 0; i < 11; i++)
 				AddLocation("zz Listed Shelter " + i.ToString("00"), 1, 2);
-			Browser b = Admin("Locations.aspx");
-			Submit(b, "locationTypeIdFilter", "2", "filterButton", "Filter");
+			Browser b = site.Admin("Locations.aspx");
+			b.Submit("locationTypeIdFilter", "2", "filterButton", "Filter");
 			Assert.Contains("Cambridge Fire Station 1", b.Html);
 			Assert.DoesNotContain("Boston General Hospital", b.Html);
-			Submit(b, "locationTypeIdFilter", "3", "countyIdFilter", "2", "filterButton", "Filter");
+			b.Submit("locationTypeIdFilter", "3", "countyIdFilter", "2", "filterButton", "Filter");
 			Assert.Contains("zz Listed Shelter 00", b.Html);
 			Assert.DoesNotContain("zz Listed Shelter 10", b.Html);
-			PostBack(b, Link(b, null, "2"));
+			b.PostBack(b.Link("2"));
 			Assert.Contains("zz Listed Shelter 10", b.Html);
-			Submit(b, "resultsPerPage", "-1", "filterButton", "Filter");
+			b.Submit("resultsPerPage", "-1", "filterButton", "Filter");
 			Assert.Contains("zz Listed Shelter 00", b.Html);
 			Assert.Contains("zz Listed Shelter 10", b.Html);
-			PostBack(b, Link(b, null, "Name"));
+			b.PostBack(b.Link("Name"));
 			Assert.True(b.Html.IndexOf("zz Listed Shelter 10") < b.Html.IndexOf("zz Listed Shelter 00"));
 		}
 
 		[Fact]
 		public void InventoryAndSendEmailGoWhereTheCodeSends()
 		{
-			Browser b = Admin("Locations.aspx");
-			string check = Field(b, "Cambridge Fire Station 1", "emailLocationId");
-			Submit(b, check, Browser.Attr(Regex.Match(Row(b, "Cambridge Fire Station 1"), "<input[^>]*emailLocationId[^>]*>").Value, "value"), "sendEmailButton", "x");
+			Browser b = site.Admin("Locations.aspx");
+			string check = b.Field("emailLocationId", "Cambridge Fire Station 1");
+			b.Submit(check, Browser.Attr(Regex.Match(b.Row("Cambridge Fire Station 1"), "<input[^>]*emailLocationId[^>]*>").Value, "value"), "sendEmailButton", "x");
 			Assert.EndsWith("/admin/SendEmail.aspx", b.Url);
 			Assert.Contains("Cambridge Fire Station 1", b.Html);
 			b.Get("../Locations.aspx");
-			PostBack(b, Link(b, "Cambridge Fire Station 1", "inventory"));
+			b.PostBack(b.Link("inventory", "Cambridge Fire Station 1"));
 			Assert.EndsWith("/dataentry/ResourceTypesByLocation2.aspx", b.Url);
 		}
 
@@ -284,12 +225,12 @@ namespace Resin.Tests
 		{
 			int used = AddLocation("Stocked Shelter", 1);
 			site.Scalar("INSERT INTO Inventory (locationId, resourceId, dataDescriptorId, value) VALUES (@l, 6, 1002, 40)", "@l", used);
-			Browser b = Admin("Locations.aspx");
-			Submit(b, "resultsPerPage", "-1", "filterButton", "Filter");
-			PostBack(b, Link(b, "Stocked Shelter", "delete"));
+			Browser b = site.Admin("Locations.aspx");
+			b.Submit("resultsPerPage", "-1", "filterButton", "Filter");
+			b.PostBack(b.Link("delete", "Stocked Shelter"));
 			Assert.Contains("ERROR: Cannot delete this Location as it is used by at least one inventory record.", b.Html);
-			Submit(b, "addNewButton", "Add new location");
-			Submit(b, "name", "Stocked Shelter", "locationTypeId", "3", "isActive", "True", "Button1", "Save");
+			b.Submit("addNewButton", "Add new location");
+			b.Submit("name", "Stocked Shelter", "locationTypeId", "3", "isActive", "True", "Button1", "Save");
 			Assert.Contains("ERROR: A record already exists with the same primary key", b.Html);
 		}
 	}
@@ -299,13 +240,7 @@ namespace Resin.Tests
 	/// </summary>
 	public class NoEsriSiteFixture : SiteFixture
 	{
-		public NoEsriSiteFixture()
-		{
-			string config = Path.Combine(RunDir, "www", "Web.config");
-			File.WriteAllText(config, File.ReadAllText(config).Replace("key=\"useEsri\" value=\"true\"", "key=\"useEsri\" value=\"false\""));
-			Thread.Sleep(3000);
-			new Browser(BaseUrl).Get("login.aspx");
-		}
+		protected override string ExtraEnvironment { get { return "USE_ESRI=false"; } }
 	}
 
 	public class LocationCoordinatesByZipTests : IClassFixture<NoEsriSiteFixture>
@@ -318,10 +253,10 @@ namespace Resin.Tests
 		{
 			Browser b = new Browser(site.BaseUrl).Login("admin", "admin");
 			b.Get("../Locations.aspx");
-			OrganizationsUsersLocationsTests.Submit(b, "addNewButton", "Add new location");
-			OrganizationsUsersLocationsTests.Submit(b, "zipCode", "", "getCoordsButton", "Get coordinates");
+			b.Submit("addNewButton", "Add new location");
+			b.Submit("zipCode", "", "getCoordsButton", "Get coordinates");
 			Assert.Contains("Please provide a Zip code.", b.Html);
-			OrganizationsUsersLocationsTests.Submit(b, "zipCode", "02139", "getCoordsButton", "Get coordinates");
+			b.Submit("zipCode", "02139", "getCoordsButton", "Get coordinates");
 			Assert.Contains("value=\"42.3647\"", b.Html);
 			Assert.Contains("value=\"-71.1042\"", b.Html);
 		}

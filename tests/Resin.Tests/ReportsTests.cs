@@ -1,10 +1,7 @@
 using System;
-using System.IO;
-using System.Net;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.RegularExpressions;
-using System.Web;
 using Xunit;
 
 namespace Resin.Tests
@@ -76,11 +73,6 @@ namespace Resin.Tests
 		Browser Admin() { return new Browser(site.BaseUrl).Login("admin", "admin"); }
 		Browser Viewer() { return new Browser(site.BaseUrl).Login(viewer, "pw"); }
 
-		static string Text(string html)
-		{
-			return Regex.Replace(HttpUtility.HtmlDecode(Regex.Replace(html, "<[^>]*>", " ")), @"\s+", " ");
-		}
-
 		/// <summary>Moves one item of a DoubleList to its chosen list, as its ">" button does.</summary>
 		static void Choose(Browser b, string list, string value)
 		{
@@ -98,7 +90,7 @@ namespace Resin.Tests
 			fields.CopyTo(all, 0);
 			all[fields.Length] = "iapc$submitButton";
 			all[fields.Length + 1] = "View report";
-			return Text(b.Submit(all));
+			return Browser.Text(b.Submit(all));
 		}
 
 		string Radius(Browser b, params string[] fields)
@@ -111,28 +103,7 @@ namespace Resin.Tests
 			fields.CopyTo(all, 0);
 			all[fields.Length] = "submitButton";
 			all[fields.Length + 1] = "View report";
-			return Text(b.Submit(all));
-		}
-
-		/// <summary>The Excel form of a report: its content type and body.</summary>
-		static string Excel(Browser b, string path, out string contentType)
-		{
-			HttpWebRequest req = (HttpWebRequest)WebRequest.Create(new Uri(new Uri(b.BaseUrl), path));
-			req.CookieContainer = b.Cookies;
-			using (HttpWebResponse res = (HttpWebResponse)req.GetResponse())
-			using (StreamReader r = new StreamReader(res.GetResponseStream()))
-			{
-				contentType = res.ContentType;
-				return r.ReadToEnd();
-			}
-		}
-
-		static string Row(string html, string contains)
-		{
-			foreach (Match m in Regex.Matches(html, "<tr.*?</tr>", RegexOptions.Singleline))
-				if (m.Value.Contains(contains))
-					return m.Value;
-			throw new Exception("no row with " + contains);
+			return Browser.Text(b.Submit(all));
 		}
 
 		[Fact]
@@ -156,14 +127,13 @@ namespace Resin.Tests
 			Browser a = Admin();
 			a.Get("/common/Reports.aspx");
 			Assert.Contains(">Resource List<", a.Html);
-			string edit = Regex.Match(Row(a.Html, ">Inventory Aggregate per Capita<"), "__doPostBack\\(&#39;([^&]*)&#39;").Groups[1].Value;
+			string edit = a.Link("edit", ">Inventory Aggregate per Capita<");
 			a.PostBack(edit);
-			string row = Regex.Match(a.Html, "name=\"([^\"]*\\$)minimumRoleId\"").Groups[1].Value;
 			try
 			{
-				a.PostBack(edit, "", row + "minimumRoleId", "1009", row + "reportCategoryId", "2");
+				a.PostBack(edit, "", a.Field("minimumRoleId"), "1009", a.Field("reportCategoryId"), "2");
 				Assert.Equal(1009, Convert.ToInt32(site.Scalar("SELECT minimumRoleId FROM Report WHERE fileName = 'InventoryAggregatePerCapita.aspx'")));
-				Assert.Contains(">ResponseDirector<", Row(a.Html, ">Inventory Aggregate per Capita<"));
+				Assert.Contains(">ResponseDirector<", a.Row(">Inventory Aggregate per Capita<"));
 				v.Get("/common/Reports.aspx");
 				Assert.Contains(">Inventory Aggregate per Capita<", v.Html);
 			}
@@ -191,35 +161,32 @@ namespace Resin.Tests
 		{
 			Browser a = Admin();
 			a.Get("/analysis/LocationList.aspx");
-			string boxA = Regex.Match(Row(a.Html, alpha), "name=\"([^\"]*locationId)\"").Groups[1].Value;
-			string boxB = Regex.Match(Row(a.Html, beta), "name=\"([^\"]*locationId)\"").Groups[1].Value;
-			string report = Text(a.Submit(boxA, "on", boxB, "on", "viewReportButton", "View report"));
+			string boxA = a.Field("locationId", alpha);
+			string boxB = a.Field("locationId", beta);
+			string report = Browser.Text(a.Submit(boxA, "on", boxB, "on", "viewReportButton", "View report"));
 			Assert.Contains("LocationReport.aspx", a.Url);
 			Assert.Matches(alpha + " .*Vehicles Quantity Ambulances \\(ea\\) 3 .*" + beta + " .*Ambulances \\(ea\\) 5 ", report);
 
 			Browser v = Viewer();
 			v.Get("/analysis/LocationList.aspx?reporttype=excel");
-			boxA = Regex.Match(Row(v.Html, alpha), "name=\"([^\"]*locationId)\"").Groups[1].Value;
-			v.Submit(boxA, "on", "CheckBox1", "on", "viewReportButton", "View report");
+			boxA = v.Field("locationId", alpha);
+			string excel = v.Submit(boxA, "on", "CheckBox1", "on", "viewReportButton", "View report");
 			Assert.Contains("reporttype=excel&EmergencyData=true", v.Url);
-			string contentType;
-			string excel = Excel(v, v.Url, out contentType);
-			Assert.Equal("application/ms-excel", contentType);
+			Assert.Equal("application/ms-excel", v.ContentType);
 			Assert.StartsWith("<table>", excel);
 			Assert.DoesNotContain("<html", excel);
-			Assert.Matches(alpha + " .*Quantity Available Now In Use Ambulances \\(ea\\) 3 ", Text(excel));
+			Assert.Matches(alpha + " .*Quantity Available Now In Use Ambulances \\(ea\\) 3 ", Browser.Text(excel));
 		}
 
 		[Fact]
 		public void ResourceListShowsResourcesByTypeToOutputAdminsOnlyAsHtmlAndExcel()
 		{
 			Browser a = Admin();
-			string html = Text(a.Get("/analysis/ResourceList.aspx"));
+			string html = Browser.Text(a.Get("/analysis/ResourceList.aspx"));
 			Assert.Contains("Vehicles Inventory class: Equipment; report every 30 days; data: Quantity, Available Now, In Use", html);
 			Assert.Contains(" Ambulances Each ea Yes ", html);
-			string contentType;
-			string excel = Excel(a, "/analysis/ResourceList.aspx?reporttype=excel", out contentType);
-			Assert.Equal("application/ms-excel", contentType);
+			string excel = a.Get("/analysis/ResourceList.aspx?reporttype=excel");
+			Assert.Equal("application/ms-excel", a.ContentType);
 			Assert.StartsWith("<table>", excel);
 			Assert.Contains("Ambulances", excel);
 
@@ -232,16 +199,16 @@ namespace Resin.Tests
 		public void ResourceLocationAssignmentsShowWhichResourcesEachLocationTypeHoldsAsHtmlAndExcel()
 		{
 			Browser a = Admin();
-			string html = a.Get("/analysis/ResourceLocationAssignments.aspx");
-			html = html.Substring(html.IndexOf(">" + depot + "<"));
-			Assert.Equal(2, Regex.Matches(Row(html, ">Ambulances<"), "src=\"/images/check.gif\"").Count);
-			Assert.Single(Regex.Matches(Row(html, ">Fire Engines<"), "src=\"/images/check.gif\""));
-			string contentType;
-			string excel = Excel(a, "/analysis/ResourceLocationAssignments.aspx?reporttype=excel", out contentType);
-			Assert.Equal("application/ms-excel", contentType);
-			excel = excel.Substring(excel.IndexOf(">" + depot + "<"));
-			Assert.Equal(2, Regex.Matches(Row(excel, ">Ambulances<"), ">X<").Count);
-			Assert.Single(Regex.Matches(Row(excel, ">Fire Engines<"), ">X<"));
+			// Rows are looked for from the depot's column on.
+			a.Get("/analysis/ResourceLocationAssignments.aspx");
+			a.Html = a.Html.Substring(a.Html.IndexOf(">" + depot + "<"));
+			Assert.Equal(2, Regex.Matches(a.Row(">Ambulances<"), "src=\"/images/check.gif\"").Count);
+			Assert.Single(Regex.Matches(a.Row(">Fire Engines<"), "src=\"/images/check.gif\""));
+			a.Get("/analysis/ResourceLocationAssignments.aspx?reporttype=excel");
+			Assert.Equal("application/ms-excel", a.ContentType);
+			a.Html = a.Html.Substring(a.Html.IndexOf(">" + depot + "<"));
+			Assert.Equal(2, Regex.Matches(a.Row(">Ambulances<"), ">X<").Count);
+			Assert.Single(Regex.Matches(a.Row(">Fire Engines<"), ">X<"));
 		}
 
 		[Fact]

@@ -32,10 +32,14 @@ namespace Resin.Tests
 			Assert.StartsWith("http://", BaseUrl);
 			ConnString = "Data Source=127.0.0.1," + sql + ";Initial Catalog=resin;User ID=resin;Password=resin;Pooling=false;";
 			MailDir = Path.Combine(RunDir, "mail");
+			BeforeFirstRequest();
 			new Browser(BaseUrl).Get("login.aspx");
 		}
 
 		protected virtual string ExtraEnvironment { get { return ""; } }
+
+		/// <summary>Runs once the database is up, before the application starts.</summary>
+		protected virtual void BeforeFirstRequest() { }
 
 		public object Scalar(string sql, params object[] nameValues)
 		{
@@ -47,6 +51,17 @@ namespace Resin.Tests
 					com.Parameters.AddWithValue((string)nameValues[i], nameValues[i + 1]);
 				return com.ExecuteScalar();
 			}
+		}
+
+		/// <summary>The number the query gives, as for a COUNT(*).</summary>
+		public int Count(string sql, params object[] nameValues) { return Convert.ToInt32(Scalar(sql, nameValues)); }
+
+		/// <summary>A new browser signed in as the admin, on the page.</summary>
+		public Browser Admin(string page)
+		{
+			Browser b = new Browser(BaseUrl).Login("admin", "admin");
+			b.Get(BaseUrl + page);
+			return b;
 		}
 
 		/// <summary>
@@ -111,7 +126,7 @@ namespace Resin.Tests
 	public class Browser
 	{
 		public CookieContainer Cookies = new CookieContainer();
-		public string BaseUrl, Url, Html;
+		public string BaseUrl, Url, Html, ContentType;
 
 		public Browser(string baseUrl) { BaseUrl = baseUrl; }
 
@@ -157,18 +172,34 @@ namespace Resin.Tests
 			return Submit(all.ToArray());
 		}
 
-		/// <summary>
-		/// The first __doPostBack target in the page whose link text or target matches the pattern.
-		/// </summary>
-		public string LinkTarget(string pattern)
+		/// <summary>The first table row of the page containing the text.</summary>
+		public string Row(string text)
 		{
-			foreach (Match m in Regex.Matches(Html, "<a[^>]*__doPostBack\\(&#39;([^&]*)&#39;|<a[^>]*__doPostBack\\('([^']*)'[^>]*>(.*?)</a>", RegexOptions.Singleline))
-			{
-				string target = m.Groups[1].Success && m.Groups[1].Value != "" ? m.Groups[1].Value : m.Groups[2].Value;
-				if (Regex.IsMatch(m.Value, pattern))
-					return target;
-			}
-			throw new Exception("no link " + pattern + " in " + Url);
+			foreach (Match m in Regex.Matches(Html, "<tr[^>]*>.*?</tr>", RegexOptions.Singleline))
+				if (m.Value.Contains(text))
+					return m.Value;
+			throw new Exception("no row " + text + " in " + Url);
+		}
+
+		/// <summary>The __doPostBack target of the link with the text, in Row(rowText) when given, else in the page.</summary>
+		public string Link(string linkText, string rowText = null)
+		{
+			Match m = Regex.Match(rowText == null ? Html : Row(rowText), "<a\\b[^>]*__doPostBack\\((?:&#39;|')([^'&]*)(?:&#39;|')[^>]*>\\s*" + Regex.Escape(linkText) + "\\s*</a>");
+			if (!m.Success)
+				throw new Exception("no link " + linkText + (rowText == null ? "" : " in row " + rowText) + " in " + Url);
+			return m.Groups[1].Value;
+		}
+
+		/// <summary>The form name ending in $id (in a grid row: grid$ctl03$id), in Row(rowText) when given, else in the page.</summary>
+		public string Field(string id, string rowText = null)
+		{
+			return Regex.Match(rowText == null ? Html : Row(rowText), "name=\"([^\"]*\\$" + id + ")\"").Groups[1].Value;
+		}
+
+		/// <summary>The text of the HTML: tags and scripts stripped, entities decoded, whitespace collapsed.</summary>
+		public static string Text(string html)
+		{
+			return Regex.Replace(HttpUtility.HtmlDecode(Regex.Replace(html, "<script.*?</script>|<[^>]*>", " ", RegexOptions.Singleline)), "\\s+", " ");
 		}
 
 		public List<KeyValuePair<string, string>> Form()
@@ -231,6 +262,7 @@ namespace Resin.Tests
 			using (StreamReader r = new StreamReader(res.GetResponseStream()))
 			{
 				Url = res.ResponseUri.ToString();
+				ContentType = res.ContentType;
 				Html = r.ReadToEnd();
 				if ((int)res.StatusCode >= 500)
 					throw new Exception(url + " answered " + (int)res.StatusCode + ": " + Html);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
-using System.Web;
 using Xunit;
 
 namespace Resin.Tests
@@ -18,28 +17,10 @@ namespace Resin.Tests
 		readonly SiteFixture site;
 		public WizardAndEmailTests(SiteFixture site) { this.site = site; }
 
-		/// <summary>
-		/// Posts the form with each list's selected option by its value (as a browser does), then
-		/// the given fields.
-		/// </summary>
-		static void Submit(Browser b, params string[] nameValues)
-		{
-			List<string> all = new List<string>();
-			foreach (Match m in Regex.Matches(b.Html, "<select[^>]*name=\"([^\"]*)\"[^>]*>(.*?)</select>", RegexOptions.Singleline))
-			{
-				Match o = Regex.Match(m.Groups[2].Value, "<option selected=\"selected\" value=\"([^\"]*)\"");
-				if (o.Success)
-					all.AddRange(new[] { m.Groups[1].Value, HttpUtility.HtmlDecode(o.Groups[1].Value) });
-			}
-			all.AddRange(nameValues);
-			b.Submit(all.ToArray());
-		}
-
 		Browser Wizard(string location)
 		{
-			Browser b = new Browser(site.BaseUrl).Login("admin", "admin");
-			b.Get(site.BaseUrl + "admin/NewLocationWizard.aspx");
-			Submit(b, "locationName", location, "locationTypeId", "3", "cityId", "2", "stateId", "1",
+			Browser b = site.Admin("admin/NewLocationWizard.aspx");
+			b.Submit("locationName", location, "locationTypeId", "3", "cityId", "2", "stateId", "1",
 				"countyId", "1", "contactName", "Shelter Desk", "continueButton", "continue >");
 			Assert.Contains("Step 2", b.Html);
 			return b;
@@ -47,7 +28,7 @@ namespace Resin.Tests
 
 		void SaveUser(Browser b, string login, string password)
 		{
-			Submit(b, "username", "User " + login, "email", login + "@wizard.example", "credName", login, "credPass", password,
+			b.Submit("username", "User " + login, "email", login + "@wizard.example", "credName", login, "credPass", password,
 				"credPass2", password, "roleId", RoleId("DataManager"), "outputRoleId", RoleId("ResponseDirector"), "continueButton", "save");
 		}
 
@@ -63,13 +44,13 @@ namespace Resin.Tests
 		{
 			string id = Guid.NewGuid().ToString("N").Substring(0, 6);
 			Browser b = Wizard("Wizard Shelter " + id);
-			Submit(b, "__EVENTTARGET", "toggleOrgPanel", "__EVENTARGUMENT", "");
+			b.PostBack("toggleOrgPanel");
 			Assert.Contains("or choose an existing organization", b.Html);
-			Submit(b, "newOrganzationName", "Wizard Org " + id, "continueButton", "continue >");
+			b.Submit("newOrganzationName", "Wizard Org " + id, "continueButton", "continue >");
 			Assert.Contains("Step 3", b.Html);
-			Submit(b, "backButton", "< back");
+			b.Submit("backButton", "< back");
 			Assert.Contains("value=\"Wizard Org " + id + "\"", b.Html);
-			Submit(b, "continueButton", "continue >");
+			b.Submit("continueButton", "continue >");
 			SaveUser(b, "wiz" + id, "pw" + id);
 
 			Assert.Contains("Your new location, organization, and user have been added.", b.Html);
@@ -90,7 +71,7 @@ namespace Resin.Tests
 			string id = Guid.NewGuid().ToString("N").Substring(0, 6);
 			object orgs = site.Scalar("SELECT COUNT(*) FROM Organization");
 			Browser b = Wizard("Wizard Station " + id);
-			Submit(b, "existingOrganizationId", "1", "continueButton", "continue >");
+			b.Submit("existingOrganizationId", "1", "continueButton", "continue >");
 			SaveUser(b, "wiz" + id, "pw" + id);
 
 			Assert.Contains("Your new location and user have been added.", b.Html);
@@ -103,8 +84,8 @@ namespace Resin.Tests
 		{
 			string id = Guid.NewGuid().ToString("N").Substring(0, 6);
 			Browser b = Wizard("Wizard Clinic " + id);
-			Submit(b, "__EVENTTARGET", "toggleOrgPanel", "__EVENTARGUMENT", "");
-			Submit(b, "newOrganzationName", "Wizard Org " + id, "continueButton", "continue >");
+			b.PostBack("toggleOrgPanel");
+			b.Submit("newOrganzationName", "Wizard Org " + id, "continueButton", "continue >");
 			SaveUser(b, "admin", "pw");
 
 			Assert.Contains("Error occured while inserting data", b.Html);
@@ -117,17 +98,16 @@ namespace Resin.Tests
 		public void WizardValidatorsStopEachStep()
 		{
 			string id = Guid.NewGuid().ToString("N").Substring(0, 6);
-			Browser b = new Browser(site.BaseUrl).Login("admin", "admin");
-			b.Get(site.BaseUrl + "admin/NewLocationWizard.aspx");
-			Submit(b, "continueButton", "continue >");
+			Browser b = site.Admin("admin/NewLocationWizard.aspx");
+			b.Submit("continueButton", "continue >");
 			Assert.Contains("Please choose the location type.", b.Html);
 			Assert.Contains("Step 1", b.Html);
 
 			b = Wizard("Wizard Depot " + id);
-			Submit(b, "continueButton", "continue >");
+			b.Submit("continueButton", "continue >");
 			Assert.Contains("Please choose an organization.", b.Html);
-			Submit(b, "existingOrganizationId", "1", "continueButton", "continue >");
-			Submit(b, "username", "User " + id, "credName", "wiz" + id, "credPass", "one", "credPass2", "two", "continueButton", "save");
+			b.Submit("existingOrganizationId", "1", "continueButton", "continue >");
+			b.Submit("username", "User " + id, "credName", "wiz" + id, "credPass", "one", "credPass2", "two", "continueButton", "save");
 			Assert.Contains("The passwords do not match.", b.Html);
 			Assert.Contains("Step 3", b.Html);
 			Assert.Null(LocationOrg("Wizard Depot " + id));
@@ -146,9 +126,8 @@ namespace Resin.Tests
 				+ "INSERT INTO Location (name, locationTypeId, contactName, contactEmail, isActive, dataEntryOrganizationId, resourceOwnerOrganizationId) SELECT @a, 1, 'Desk A', @ma, 1, id, id FROM Organization WHERE name = @o;"
 				+ "INSERT INTO Location (name, locationTypeId, contactName, contactEmail, isActive, dataEntryOrganizationId, resourceOwnerOrganizationId) SELECT @b, 1, 'Desk B', @mb, 1, id, id FROM Organization WHERE name = @o;",
 				"@o", "Mail Org " + id, "@m", m, "@a", "Mail Org " + id + " A", "@ma", "a" + m, "@b", "Mail Org " + id + " B", "@mb", "b" + m);
-			Browser b = new Browser(site.BaseUrl).Login("admin", "admin");
-			b.Get(site.BaseUrl + "Locations.aspx");
-			Submit(b, "resultsPerPage", "-1", "filterButton", "Filter");
+			Browser b = site.Admin("Locations.aspx");
+			b.Submit("resultsPerPage", "-1", "filterButton", "Filter");
 			List<string> checks = new List<string>();
 			foreach (string suffix in new[] { " A", " B" })
 			{
@@ -157,7 +136,7 @@ namespace Resin.Tests
 				checks.AddRange(new[] { box.Groups[1].Value, location });
 			}
 			checks.AddRange(new[] { "sendEmailButton", "x" });
-			Submit(b, checks.ToArray());
+			b.Submit(checks.ToArray());
 			Assert.EndsWith("/admin/SendEmail.aspx", b.Url);
 			Assert.Contains("Mail Org " + id + " A", b.Html);
 			Assert.Contains("Mail Org " + id + " B", b.Html);
@@ -188,7 +167,7 @@ namespace Resin.Tests
 			string id = Guid.NewGuid().ToString("N").Substring(0, 6), m = "m" + id + "@mail.example";
 			Browser b = ChooseLocations(id);
 			Assert.Contains("resin@localhost", b.Html);
-			Submit(b, "subject", "Drill " + id, "message", "Please check your inventory.", "btnSend", "Send");
+			b.Submit("subject", "Drill " + id, "message", "Please check your inventory.", "btnSend", "Send");
 
 			Assert.Equal(new List<string> { "a" + m, "b" + m, m }, Received("Drill " + id));
 			Assert.Contains("The message was sent to:", b.Html);
@@ -201,15 +180,15 @@ namespace Resin.Tests
 		{
 			string id = Guid.NewGuid().ToString("N").Substring(0, 6), m = "m" + id + "@mail.example";
 			Browser b = ChooseLocations(id);
-			Submit(b, "subject", "", "message", "", "btnSend", "Send");
+			b.Submit("subject", "", "message", "", "btnSend", "Send");
 			Assert.Contains("Please enter a subject.", b.Html);
 			Assert.Contains("Please enter a message.", b.Html);
 
-			Submit(b, "subject", "Contacts " + id, "message", "Please check your inventory.", "recipients", "emergencyContactRadioButton", "btnSend", "Send");
+			b.Submit("subject", "Contacts " + id, "message", "Please check your inventory.", "recipients", "emergencyContactRadioButton", "btnSend", "Send");
 			Assert.Equal(new List<string> { "a" + m, "b" + m }, Received("Contacts " + id));
 
 			b = ChooseLocations(id + "x");
-			Submit(b, "subject", "Managers " + id, "message", "Please check your inventory.", "recipients", "dataManagerRadioButton", "btnSend", "Send");
+			b.Submit("subject", "Managers " + id, "message", "Please check your inventory.", "recipients", "dataManagerRadioButton", "btnSend", "Send");
 			Assert.Equal(new List<string> { "m" + id + "x@mail.example" }, Received("Managers " + id));
 		}
 	}

@@ -139,6 +139,11 @@ namespace Resin.Tests
 			b.PostBack(b.Link("Shelter Facilities"));
 			Assert.Equal("1", Shown(b, Field(b, 6, 1007)));
 			Assert.Equal("", Shown(b, Field(b, 6, 1006)));
+
+			// With "all" ticked, the unchanged values are saved again, by this user.
+			Submit(b, "all", "on");
+			Assert.Equal(100, Value(locationId, 6, 1002));
+			Assert.Equal(userId, Value(locationId, 6, 1002, "userId"));
 		}
 
 		[Fact]

@@ -28,7 +28,7 @@
           </ItemTemplate>
           <FooterTemplate>
             <tr><td id="valSumCell" runat="server" colspan='<%# cols %>'><asp:ValidationSummary runat="server" /></td></tr>
-            <tr><td id="submitCell" runat="server" colspan='<%# cols %>'><asp:Button id="submitButton" runat="server" Text="Submit" CommandName="submit" /> <asp:Button id="cancelButton" runat="server" Text="Cancel" CommandName="cancel" CausesValidation="false" /></td></tr>
+            <tr><td id="submitCell" runat="server" colspan='<%# cols %>'><input type="checkbox" name="all" id="all" /><label for="all">Save every value again, also the unchanged ones</label> <asp:Button id="submitButton" runat="server" Text="Submit" CommandName="submit" /> <asp:Button id="cancelButton" runat="server" Text="Cancel" CommandName="cancel" CausesValidation="false" /></td></tr>
             </table>
           </FooterTemplate>
         </asp:Repeater>

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Security.Cryptography;
-using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -24,10 +22,7 @@ namespace Resin.Tests
 		int NewEnterer(out Browser b)
 		{
 			string user = NewName("enterer").Replace(" ", "");
-			string hash = BitConverter.ToString(new MD5CryptoServiceProvider().ComputeHash(new UnicodeEncoding().GetBytes("pw")));
-			site.Scalar("INSERT INTO [User] (name, credName, credPass, organizationId) VALUES (@n, @n, @p, 1)", "@n", user, "@p", hash);
-			int id = Convert.ToInt32(site.Scalar("SELECT id FROM [User] WHERE credName = @n", "@n", user));
-			site.Scalar("INSERT INTO XrefUserRole (userId, roleId) VALUES (@u, 1004)", "@u", id);
+			int id = site.AddUser(user, "pw", 1, 1004);
 			b = new Browser(site.BaseUrl).Login(user, "pw");
 			return id;
 		}

@@ -1,8 +1,6 @@
 using System;
 using System.Globalization;
-using System.IO;
 using System.Text.RegularExpressions;
-using System.Threading;
 using Xunit;
 
 namespace Resin.Tests
@@ -20,7 +18,7 @@ namespace Resin.Tests
 		Browser OpenReport(string fileName)
 		{
 			string user = "maps" + Guid.NewGuid().ToString("N").Substring(0, 6);
-			site.AddUser(user, "pw", 1009);
+			site.AddUser(user, "pw", 1, 1009);
 			Browser b = new Browser(site.BaseUrl).Login(user, "pw");
 			Assert.EndsWith("common/Reports.aspx", b.Url);
 			b.Get(Regex.Match(b.Html, "href=\"([^\"]*" + fileName + ")\"").Groups[1].Value);

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Text.RegularExpressions;
-using System.Threading;
 using Xunit;
 
 namespace Resin.Tests
@@ -111,7 +109,7 @@ namespace Resin.Tests
 		[Fact]
 		public void EditingUserWithBlankPasswordKeepsIt()
 		{
-			site.AddUser("edited", "old", 1004);
+			site.AddUser("edited", "old", 1, 1004);
 			Browser b = site.Admin("Users.aspx");
 			b.PostBack(b.Link("edit", "edited Person"));
 			Assert.Contains("value=\"edited\"", b.Html);
@@ -123,7 +121,7 @@ namespace Resin.Tests
 		[Fact]
 		public void DeactivatedUserLeavesTheListAndCannotSignIn()
 		{
-			site.AddUser("leaving", "pw", 1004);
+			site.AddUser("leaving", "pw", 1, 1004);
 			Browser b = site.Admin("Users.aspx");
 			b.PostBack(b.Link("deactivate", "leaving Person"));
 			Assert.DoesNotContain("leaving Person", b.Html);
@@ -148,7 +146,7 @@ namespace Resin.Tests
 		public void DataManagerSeesOnlyTheirOrganization()
 		{
 			int org = AddOrganization("Manager Org");
-			int manager = site.AddUser("orgmanager", "pw", 1003, 1004, 1010);
+			int manager = site.AddUser("orgmanager", "pw", 1, 1003, 1004, 1010);
 			site.Scalar("UPDATE [User] SET organizationId = @o WHERE id = @id", "@o", org, "@id", manager);
 			AddLocation("Manager Org Shelter", org);
 			Browser b = new Browser(site.BaseUrl).Login("orgmanager", "pw");

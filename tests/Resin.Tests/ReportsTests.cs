@@ -1,6 +1,4 @@
 using System;
-using System.Security.Cryptography;
-using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -44,11 +42,8 @@ namespace Resin.Tests
 			site.Scalar("INSERT INTO Inventory (locationId, resourceId, dataDescriptorId, value, dateEntered) VALUES (@l, 4, 1001, 3, GETDATE())", "@l", locA);
 			site.Scalar("INSERT INTO Inventory (locationId, resourceId, dataDescriptorId, value, dateEntered) VALUES (@l, 4, 1001, 5, GETDATE())", "@l", locB);
 			viewer = "viewer" + t;
-			string hash = BitConverter.ToString(MD5.Create().ComputeHash(Encoding.Unicode.GetBytes("pw")));
-			site.Scalar("INSERT INTO [User] (name, credName, credPass, organizationId) VALUES (@n, @n, @p, @o)", "@n", viewer, "@p", hash, "@o", org);
-			site.Scalar("INSERT INTO XrefUserRole (userId, roleId) SELECT id, 1009 FROM [User] WHERE credName = @n", "@n", viewer);
-			site.Scalar("INSERT INTO [User] (name, credName, credPass, organizationId) VALUES (@n, @n, @p, @o)", "@n", "enterer" + t, "@p", hash, "@o", org);
-			site.Scalar("INSERT INTO XrefUserRole (userId, roleId) SELECT id, 1004 FROM [User] WHERE credName = @n", "@n", "enterer" + t);
+			site.AddUser(viewer, "pw", org, 1009);
+			site.AddUser("enterer" + t, "pw", org, 1004);
 			tag = t;
 		}
 

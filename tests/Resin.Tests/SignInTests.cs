@@ -46,7 +46,7 @@ namespace Resin.Tests
 		[InlineData("planner1", 1008, "/common/Reports.aspx")]
 		public void EachRoleLandsOnItsHomePage(string user, int roleId, string home)
 		{
-			site.AddUser(user, "secret", roleId);
+			site.AddUser(user, "secret", 1, roleId);
 			Browser b = new Browser(site.BaseUrl).Login(user, "secret");
 			Assert.EndsWith(home, b.Url);
 			b.Get("logout.aspx");

@@ -28,7 +28,7 @@ namespace Resin.Tests
 			string env = "RUN_DIR=" + RunDir + " NO_BUILD=1 WEB_PORT=" + web + " FCGI_PORT=" + FreePort() + " SQL_PORT=" + sql
 				+ " ARCWEB_PORT=" + FreePort() + " SMTP_PORT=" + FreePort() + " " + ExtraEnvironment;
 			string output = Bash(env + " bash start.sh");
-			BaseUrl = output.Trim().Split('\n')[output.Trim().Split('\n').Length - 1].Trim();
+			BaseUrl = output.Trim().Substring(output.Trim().LastIndexOf('\n') + 1);
 			Assert.StartsWith("http://", BaseUrl);
 			ConnString = "Data Source=127.0.0.1," + sql + ";Initial Catalog=resin;User ID=resin;Password=resin;Pooling=false;";
 			MailDir = Path.Combine(RunDir, "mail");
@@ -65,14 +65,14 @@ namespace Resin.Tests
 		}
 
 		/// <summary>
-		/// Adds an active user of organization 1 with the given roles, its password hashed as
+		/// Adds an active user of the organization with the given roles, its password hashed as
 		/// the sign-in page hashes it, and returns its id.
 		/// </summary>
-		public int AddUser(string credName, string password, params int[] roleIds)
+		public int AddUser(string credName, string password, int organizationId, params int[] roleIds)
 		{
 			string hash = BitConverter.ToString(System.Security.Cryptography.MD5.Create().ComputeHash(Encoding.Unicode.GetBytes(password)));
-			int id = Convert.ToInt32(Scalar("INSERT INTO [User] (name, credName, credPass, organizationId) VALUES (@name, @credName, @credPass, 1); SELECT SCOPE_IDENTITY();",
-				"@name", credName + " Person", "@credName", credName, "@credPass", hash));
+			int id = Convert.ToInt32(Scalar("INSERT INTO [User] (name, credName, credPass, organizationId) VALUES (@name, @credName, @credPass, @organizationId); SELECT SCOPE_IDENTITY();",
+				"@name", credName + " Person", "@credName", credName, "@credPass", hash, "@organizationId", organizationId));
 			foreach (int roleId in roleIds)
 				Scalar("INSERT INTO XrefUserRole (userId, roleId) VALUES (@userId, @roleId);", "@userId", id, "@roleId", roleId);
 			return id;

@@ -110,7 +110,8 @@ namespace Jalsano.Data.SqlClient
 
 		/// <summary>
 		/// Gives each parameter that holds no value yet the form field of its column's name;
-		/// a missing or empty field is NULL, except for bit columns, where it is false. A server
+		/// a missing field is NULL, and so is an empty one of a column that is not text; a bit
+		/// column takes false for a missing, empty, "0", "false" or "off" field. A server
 		/// control in a grid row posts under its unique ID (grid$ctl03$name), so a field whose name
 		/// ends with $name or :name counts when there is none named exactly so.
 		/// </summary>

@@ -185,6 +185,30 @@ SELECT rd.resourceTypeId, d.id AS dataDescriptorId, d.inputLabel, d.outputLabel,
 FROM XrefResourceTypeDataDescriptor rd
 JOIN DataDescriptor d ON d.id = rd.dataDescriptorId
 GO
+CREATE VIEW LocationListing AS
+SELECT l.id, l.name, lt.name AS locationTypeName, l.address, ci.name AS cityName, s.name AS stateName, l.zipCode, co.name AS countyName,
+	l.latitude, l.longitude, l.contactName, l.contactPhoneNumber, l.contactFaxNUmber, l.contactEmail, l.isActive,
+	deo.name AS dataEntryOrganizationName, roo.name AS resourceOwnerOrganizationName,
+	l.locationTypeId, l.countyId, l.dataEntryOrganizationId, l.resourceOwnerOrganizationId,
+	CAST((SELECT COUNT(*) FROM XrefLocationTypeResource x
+		JOIN Resource r ON r.id = x.resourceId
+		JOIN XrefResourceTypeDataDescriptor rd ON rd.resourceTypeId = r.resourceTypeId
+		JOIN DataDescriptor d ON d.id = rd.dataDescriptorId
+		WHERE x.locationTypeId = l.locationTypeId AND r.isActive = 1 AND d.forEmergencyUseOnly = 0) AS int) AS QuestionCount,
+	CAST((SELECT COUNT(*) FROM Inventory i
+		JOIN Resource r ON r.id = i.resourceId
+		JOIN XrefLocationTypeResource x ON x.resourceId = i.resourceId
+		JOIN XrefResourceTypeDataDescriptor rd ON rd.resourceTypeId = r.resourceTypeId AND rd.dataDescriptorId = i.dataDescriptorId
+		JOIN DataDescriptor d ON d.id = i.dataDescriptorId
+		WHERE i.locationId = l.id AND x.locationTypeId = l.locationTypeId AND r.isActive = 1 AND d.forEmergencyUseOnly = 0 AND i.value IS NOT NULL) AS int) AS AnswerCount
+FROM Location l
+LEFT JOIN LocationType lt ON lt.id = l.locationTypeId
+LEFT JOIN City ci ON ci.id = l.cityId
+LEFT JOIN State s ON s.id = l.stateId
+LEFT JOIN County co ON co.id = l.countyId
+LEFT JOIN Organization deo ON deo.id = l.dataEntryOrganizationId
+LEFT JOIN Organization roo ON roo.id = l.resourceOwnerOrganizationId
+GO
 CREATE VIEW NonNullInventoryCountByResourceType AS
 SELECT rt.id AS resourceTypeId,
 	CAST((SELECT COUNT(*) FROM Inventory i JOIN Resource r ON r.id = i.resourceId WHERE r.resourceTypeId = rt.id AND i.value IS NOT NULL) AS int) AS inventoryCount
@@ -379,29 +403,10 @@ CREATE PROCEDURE SelectLocationList
 AS
 BEGIN
 	SET NOCOUNT ON;
-	SELECT l.id, l.name, lt.name AS locationTypeName, l.address, ci.name AS cityName, co.name AS countyName, l.zipCode,
-		deo.name AS dataEntryOrganizationName, roo.name AS resourceOwnerOrganizationName,
-		l.contactName, l.contactEmail, l.isActive,
-		CAST((SELECT COUNT(*) FROM XrefLocationTypeResource x
-			JOIN Resource r ON r.id = x.resourceId
-			JOIN XrefResourceTypeDataDescriptor rd ON rd.resourceTypeId = r.resourceTypeId
-			JOIN DataDescriptor d ON d.id = rd.dataDescriptorId
-			WHERE x.locationTypeId = l.locationTypeId AND r.isActive = 1 AND d.forEmergencyUseOnly = 0) AS int) AS QuestionCount,
-		CAST((SELECT COUNT(*) FROM Inventory i
-			JOIN Resource r ON r.id = i.resourceId
-			JOIN XrefLocationTypeResource x ON x.resourceId = i.resourceId
-			JOIN XrefResourceTypeDataDescriptor rd ON rd.resourceTypeId = r.resourceTypeId AND rd.dataDescriptorId = i.dataDescriptorId
-			JOIN DataDescriptor d ON d.id = i.dataDescriptorId
-			WHERE i.locationId = l.id AND x.locationTypeId = l.locationTypeId AND r.isActive = 1 AND d.forEmergencyUseOnly = 0 AND i.value IS NOT NULL) AS int) AS AnswerCount
-	FROM Location l
-	LEFT JOIN LocationType lt ON lt.id = l.locationTypeId
-	LEFT JOIN City ci ON ci.id = l.cityId
-	LEFT JOIN County co ON co.id = l.countyId
-	LEFT JOIN Organization deo ON deo.id = l.dataEntryOrganizationId
-	LEFT JOIN Organization roo ON roo.id = l.resourceOwnerOrganizationId
-	WHERE (ISNULL(@locationTypeId, -1) = -1 OR l.locationTypeId = @locationTypeId)
-	AND (ISNULL(@countyId, -1) = -1 OR l.countyId = @countyId)
-	ORDER BY l.name;
+	SELECT * FROM LocationListing
+	WHERE (ISNULL(@locationTypeId, -1) = -1 OR locationTypeId = @locationTypeId)
+	AND (ISNULL(@countyId, -1) = -1 OR countyId = @countyId)
+	ORDER BY name;
 END
 GO
 CREATE PROCEDURE SelectLocationListByOrganization
@@ -411,30 +416,11 @@ CREATE PROCEDURE SelectLocationListByOrganization
 AS
 BEGIN
 	SET NOCOUNT ON;
-	SELECT l.id, l.name, lt.name AS locationTypeName, l.address, ci.name AS cityName, co.name AS countyName, l.zipCode,
-		deo.name AS dataEntryOrganizationName, roo.name AS resourceOwnerOrganizationName,
-		l.contactName, l.contactEmail, l.isActive,
-		CAST((SELECT COUNT(*) FROM XrefLocationTypeResource x
-			JOIN Resource r ON r.id = x.resourceId
-			JOIN XrefResourceTypeDataDescriptor rd ON rd.resourceTypeId = r.resourceTypeId
-			JOIN DataDescriptor d ON d.id = rd.dataDescriptorId
-			WHERE x.locationTypeId = l.locationTypeId AND r.isActive = 1 AND d.forEmergencyUseOnly = 0) AS int) AS QuestionCount,
-		CAST((SELECT COUNT(*) FROM Inventory i
-			JOIN Resource r ON r.id = i.resourceId
-			JOIN XrefLocationTypeResource x ON x.resourceId = i.resourceId
-			JOIN XrefResourceTypeDataDescriptor rd ON rd.resourceTypeId = r.resourceTypeId AND rd.dataDescriptorId = i.dataDescriptorId
-			JOIN DataDescriptor d ON d.id = i.dataDescriptorId
-			WHERE i.locationId = l.id AND x.locationTypeId = l.locationTypeId AND r.isActive = 1 AND d.forEmergencyUseOnly = 0 AND i.value IS NOT NULL) AS int) AS AnswerCount
-	FROM Location l
-	LEFT JOIN LocationType lt ON lt.id = l.locationTypeId
-	LEFT JOIN City ci ON ci.id = l.cityId
-	LEFT JOIN County co ON co.id = l.countyId
-	LEFT JOIN Organization deo ON deo.id = l.dataEntryOrganizationId
-	LEFT JOIN Organization roo ON roo.id = l.resourceOwnerOrganizationId
-	WHERE (l.dataEntryOrganizationId = @organizationId OR l.resourceOwnerOrganizationId = @organizationId)
-	AND (ISNULL(@locationTypeId, -1) = -1 OR l.locationTypeId = @locationTypeId)
-	AND (ISNULL(@countyId, -1) = -1 OR l.countyId = @countyId)
-	ORDER BY l.name;
+	SELECT * FROM LocationListing
+	WHERE (dataEntryOrganizationId = @organizationId OR resourceOwnerOrganizationId = @organizationId)
+	AND (ISNULL(@locationTypeId, -1) = -1 OR locationTypeId = @locationTypeId)
+	AND (ISNULL(@countyId, -1) = -1 OR countyId = @countyId)
+	ORDER BY name;
 END
 GO
 CREATE PROCEDURE SelectActiveLocationListByOrganization
@@ -444,31 +430,12 @@ CREATE PROCEDURE SelectActiveLocationListByOrganization
 AS
 BEGIN
 	SET NOCOUNT ON;
-	SELECT l.id, l.name, lt.name AS locationTypeName, l.address, ci.name AS cityName, co.name AS countyName, l.zipCode,
-		deo.name AS dataEntryOrganizationName, roo.name AS resourceOwnerOrganizationName,
-		l.contactName, l.contactEmail, l.isActive,
-		CAST((SELECT COUNT(*) FROM XrefLocationTypeResource x
-			JOIN Resource r ON r.id = x.resourceId
-			JOIN XrefResourceTypeDataDescriptor rd ON rd.resourceTypeId = r.resourceTypeId
-			JOIN DataDescriptor d ON d.id = rd.dataDescriptorId
-			WHERE x.locationTypeId = l.locationTypeId AND r.isActive = 1 AND d.forEmergencyUseOnly = 0) AS int) AS QuestionCount,
-		CAST((SELECT COUNT(*) FROM Inventory i
-			JOIN Resource r ON r.id = i.resourceId
-			JOIN XrefLocationTypeResource x ON x.resourceId = i.resourceId
-			JOIN XrefResourceTypeDataDescriptor rd ON rd.resourceTypeId = r.resourceTypeId AND rd.dataDescriptorId = i.dataDescriptorId
-			JOIN DataDescriptor d ON d.id = i.dataDescriptorId
-			WHERE i.locationId = l.id AND x.locationTypeId = l.locationTypeId AND r.isActive = 1 AND d.forEmergencyUseOnly = 0 AND i.value IS NOT NULL) AS int) AS AnswerCount
-	FROM Location l
-	LEFT JOIN LocationType lt ON lt.id = l.locationTypeId
-	LEFT JOIN City ci ON ci.id = l.cityId
-	LEFT JOIN County co ON co.id = l.countyId
-	LEFT JOIN Organization deo ON deo.id = l.dataEntryOrganizationId
-	LEFT JOIN Organization roo ON roo.id = l.resourceOwnerOrganizationId
-	WHERE l.isActive = 1
-	AND (l.dataEntryOrganizationId = @organizationId OR l.resourceOwnerOrganizationId = @organizationId)
-	AND (ISNULL(@locationTypeId, -1) = -1 OR l.locationTypeId = @locationTypeId)
-	AND (ISNULL(@countyId, -1) = -1 OR l.countyId = @countyId)
-	ORDER BY l.name;
+	SELECT * FROM LocationListing
+	WHERE isActive = 1
+	AND (dataEntryOrganizationId = @organizationId OR resourceOwnerOrganizationId = @organizationId)
+	AND (ISNULL(@locationTypeId, -1) = -1 OR locationTypeId = @locationTypeId)
+	AND (ISNULL(@countyId, -1) = -1 OR countyId = @countyId)
+	ORDER BY name;
 END
 GO
 CREATE PROCEDURE SelectLocationsInList
@@ -476,18 +443,9 @@ CREATE PROCEDURE SelectLocationsInList
 AS
 BEGIN
 	SET NOCOUNT ON;
-	SELECT l.id, l.name, lt.name AS locationTypeName, l.address, ci.name AS cityName, s.name AS stateName, l.zipCode, co.name AS countyName,
-		l.latitude, l.longitude, l.contactName, l.contactPhoneNumber, l.contactFaxNUmber, l.contactEmail, l.isActive,
-		deo.name AS dataEntryOrganizationName, roo.name AS resourceOwnerOrganizationName
-	FROM Location l
-	LEFT JOIN LocationType lt ON lt.id = l.locationTypeId
-	LEFT JOIN City ci ON ci.id = l.cityId
-	LEFT JOIN State s ON s.id = l.stateId
-	LEFT JOIN County co ON co.id = l.countyId
-	LEFT JOIN Organization deo ON deo.id = l.dataEntryOrganizationId
-	LEFT JOIN Organization roo ON roo.id = l.resourceOwnerOrganizationId
-	WHERE CHARINDEX(',' + CAST(l.id AS varchar(10)) + ',', ',' + @locationIdList + ',') > 0
-	ORDER BY l.name;
+	SELECT * FROM LocationListing
+	WHERE CHARINDEX(',' + CAST(id AS varchar(10)) + ',', ',' + @locationIdList + ',') > 0
+	ORDER BY name;
 END
 GO
 CREATE PROCEDURE SelectLocationsInListByOrganization
@@ -496,19 +454,10 @@ CREATE PROCEDURE SelectLocationsInListByOrganization
 AS
 BEGIN
 	SET NOCOUNT ON;
-	SELECT l.id, l.name, lt.name AS locationTypeName, l.address, ci.name AS cityName, s.name AS stateName, l.zipCode, co.name AS countyName,
-		l.latitude, l.longitude, l.contactName, l.contactPhoneNumber, l.contactFaxNUmber, l.contactEmail, l.isActive,
-		deo.name AS dataEntryOrganizationName, roo.name AS resourceOwnerOrganizationName
-	FROM Location l
-	LEFT JOIN LocationType lt ON lt.id = l.locationTypeId
-	LEFT JOIN City ci ON ci.id = l.cityId
-	LEFT JOIN State s ON s.id = l.stateId
-	LEFT JOIN County co ON co.id = l.countyId
-	LEFT JOIN Organization deo ON deo.id = l.dataEntryOrganizationId
-	LEFT JOIN Organization roo ON roo.id = l.resourceOwnerOrganizationId
-	WHERE CHARINDEX(',' + CAST(l.id AS varchar(10)) + ',', ',' + @locationIdList + ',') > 0
-	AND (l.dataEntryOrganizationId = @organizationId OR l.resourceOwnerOrganizationId = @organizationId)
-	ORDER BY l.name;
+	SELECT * FROM LocationListing
+	WHERE CHARINDEX(',' + CAST(id AS varchar(10)) + ',', ',' + @locationIdList + ',') > 0
+	AND (dataEntryOrganizationId = @organizationId OR resourceOwnerOrganizationId = @organizationId)
+	ORDER BY name;
 END
 GO
 

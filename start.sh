@@ -42,6 +42,7 @@ fastcgi-mono-server4 /applications=/:"$WEBROOT" /socket=tcp:127.0.0.1:$FCGI_PORT
 echo $! >>"$RUN/pids"
 cat >"$RUN/nginx/nginx.conf" <<CONF
 daemon off;
+user $(id -un);  # the worker keeps large bodies in RUN_DIR, wherever it lies
 pid $RUN/nginx/nginx.pid;
 error_log $RUN/nginx/error.log;
 events { worker_connections 64; }

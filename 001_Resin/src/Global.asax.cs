@@ -95,12 +95,13 @@ namespace Resin
 				{
 					auth = new Resin.ArcWeb_Authentication.Authentication();
 					// Checks the credentials first; if that fails, no county collections are
-					// stored at all.
+					// stored and the service is turned off.
 					auth.getToken(EsriObject.Username, EsriObject.Password);
 				}
 				catch (SoapException se)
 				{
 					((ArrayList) Application["adminEsriMessages"]).Add(se.Message);
+					EsriObject.UseEsri = false;
 					return;
 				}
 
@@ -134,9 +135,7 @@ namespace Resin
 				//
 				if (!liveCounties.IsComplete || (demoCounties != null && !demoCounties.IsComplete)) 
 				{
-					// The key is the singular "adminEsriMessage", not the list that holds the
-					// other messages.
-					Application.Add("adminEsriMessage", "At least one county record has incomplete coorrdinate information. The system was unable to retrieve the information from ESRI. You may adjust the information by hand in the 'County' database table.");
+					((ArrayList) Application["adminEsriMessages"]).Add("At least one county record has incomplete coorrdinate information. The system was unable to retrieve the information from ESRI. You may adjust the information by hand in the 'County' database table.");
 					EsriObject.UseEsri = false;
 				}
 

@@ -27,7 +27,7 @@ namespace Resin
 
 		protected System.Data.SqlClient.SqlConnection		myConnection;
 		protected string									newDefaultName;
-		protected string deleteConfirmMessage;
+		protected string deleteConfirmMessage = "Are you sure you want to delete this location type?";
 
 
 

@@ -54,7 +54,7 @@ namespace Resin
 		protected System.Web.UI.WebControls.Button addNewButton;
 		protected System.Web.UI.WebControls.Button sendEmailButton;
 		private SqlDataReader dr;
-		protected string deleteConfirmMessage;
+		protected string deleteConfirmMessage = "Are you sure you want to delete this location?";
 		protected System.Web.UI.WebControls.ListBox isActive;
 		protected System.Web.UI.WebControls.Label message;
 		protected System.Web.UI.WebControls.ValidationSummary valSum;

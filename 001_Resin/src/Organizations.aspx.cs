@@ -37,7 +37,7 @@ namespace Resin
 		private int deleteButtonCellIndex;
 
 		protected string newDefaultName;
-		protected string deleteConfirmMessage;
+		protected string deleteConfirmMessage = "Are you sure you want to delete this organization?";
 		protected bool newDefaultDataEnterer;
 		protected bool newDefaultResourceOwner;
 		protected System.Web.UI.WebControls.Label message;

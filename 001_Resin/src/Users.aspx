@@ -45,8 +45,8 @@
   <tr><td>State:</td><td><asp:TextBox id="mailingState" runat="server" /></td></tr>
   <tr><td>Zip:</td><td><asp:TextBox id="mailingZip" runat="server" /></td></tr>
   <tr><td><asp:Label id="Label10" runat="server" Text="Organization:" /></td><td><asp:ListBox id="organizationId" runat="server" Rows="1" /></td></tr>
-  <tr><td id="inputRoleCell" runat="server" colspan="2">Input role: <asp:ListBox id="roleId" runat="server" Rows="1" /></td></tr>
-  <tr><td id="outputRoleCell" runat="server" colspan="2">Output role: <asp:ListBox id="outputRoleId" runat="server" Rows="1" /></td></tr>
+  <tr><td id="inputRoleCell" runat="server" colspan="2">Input role: <asp:ListBox id="roleId" runat="server" Rows="3" SelectionMode="Multiple" /></td></tr>
+  <tr><td id="outputRoleCell" runat="server" colspan="2">Output role: <asp:ListBox id="outputRoleId" runat="server" Rows="4" SelectionMode="Multiple" /></td></tr>
   <tr><td>User name:</td><td><asp:TextBox id="credName" runat="server" />
     <asp:RequiredFieldValidator id="credNameReqVal" runat="server" ControlToValidate="credName" ErrorMessage="Please enter a user name." Text="*" /></td></tr>
   <tr><td>Password:</td><td id="credPassCell" runat="server"><asp:TextBox id="credPass" runat="server" TextMode="Password" />

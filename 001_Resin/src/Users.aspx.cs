@@ -45,10 +45,10 @@ namespace Resin
 		protected System.Web.UI.WebControls.DataGrid DataGrid1;
 		protected System.Web.UI.WebControls.Label message;
 		protected System.Web.UI.WebControls.Label listMessage;
-		protected string deleteConfirmMessage;
-		protected string passwordRequiredMessage;
-		protected string password2RequiredMessage;
-		protected string errorFlag;
+		protected string deleteConfirmMessage = "Are you sure you want to deactivate this user?";
+		protected string passwordRequiredMessage = "Please enter a password.";
+		protected string password2RequiredMessage = "Please type the password again.";
+		protected string errorFlag = "*";
 		protected System.Data.SqlClient.SqlCommand com;
 		protected System.Data.SqlClient.SqlDataAdapter sda;
 		protected DataTable dt;

@@ -34,7 +34,7 @@ namespace Resin
 		protected System.Data.SqlClient.SqlDataReader dr;
 
 		protected string newDefaultName;
-		protected string deleteConfirmMessage;
+		protected string deleteConfirmMessage = "Are you sure you want to delete this resource?";
 
 
         

@@ -322,7 +322,7 @@ class Session : IDisposable
 		if (t.B == "bit") return W.ToDouble(v) != 0 ? 1L : 0L;
 		if (t.IsInt) return W.ToLong(v);
 		if (t.B == "datetime") return W.ToDate(v) is DateTime d ? W.Iso(d) : v;
-		return t.IsStr ? W.ToStr(v) : W.ToDouble(v);
+		return t.IsStr ? W.ToStr(v) : t.B == "decimal" && v is string ? (double)W.ToDec(v) : W.ToDouble(v);
 	}
 
 	public void Begin()

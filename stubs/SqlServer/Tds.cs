@@ -111,8 +111,9 @@ class W
 		}
 	}
 
-	public static long ToLong(object v) => v switch { long l => l, double d => (long)d, bool b => b ? 1 : 0, string s => long.TryParse(s.Trim(), NumberStyles.Integer, IC, out var l) ? l : (long)double.Parse(s, IC), _ => Convert.ToInt64(v, IC) };
-	public static double ToDouble(object v) => v switch { double d => d, long l => l, string s => s.Equals("true", StringComparison.OrdinalIgnoreCase) ? 1 : s.Equals("false", StringComparison.OrdinalIgnoreCase) ? 0 : double.Parse(s, IC), _ => Convert.ToDouble(v, IC) };
+	// As in SQL Server, an empty or blank string converts to 0 as an integer or float (not as a decimal: ToDec refuses it).
+	public static long ToLong(object v) => v switch { long l => l, double d => (long)d, bool b => b ? 1 : 0, string s => long.TryParse(s.Trim(), NumberStyles.Integer, IC, out var l) ? l : s.Trim() == "" ? 0 : (long)double.Parse(s, IC), _ => Convert.ToInt64(v, IC) };
+	public static double ToDouble(object v) => v switch { double d => d, long l => l, string s => s.Equals("true", StringComparison.OrdinalIgnoreCase) ? 1 : s.Equals("false", StringComparison.OrdinalIgnoreCase) ? 0 : s.Trim() == "" ? 0 : double.Parse(s, IC), _ => Convert.ToDouble(v, IC) };
 	public static decimal ToDec(object v) => v switch { string s => decimal.Parse(s, NumberStyles.Float, IC), double d => (decimal)d, _ => Convert.ToDecimal(v, IC) };
 	public static string ToStr(object v) => v switch { string s => s, double d => d.ToString("R", IC), byte[] b => "0x" + Convert.ToHexString(b), _ => Convert.ToString(v, IC) };
 	public static DateTime? ToDate(object v)

@@ -155,10 +155,19 @@ namespace Resin.Tests
 		}
 
 		[Fact]
-		public void StartShowsTheSignInFault()
+		public void StartShowsTheSignInFaultAndTurnsTheMapServiceOff()
 		{
-			Assert.Contains("ESRI messages: Authentication failed: invalid user name or password for \"resin\".",
-				Browser.Text(new Browser(wrongPassword.BaseUrl).Login("admin", "admin").Html));
+			Browser b = new Browser(wrongPassword.BaseUrl).Login("admin", "admin");
+			Assert.Contains("ESRI messages: Authentication failed: invalid user name or password for \"resin\".", Browser.Text(b.Html));
+			b.Get("../common/Reports.aspx");
+			Assert.Contains("InventoryWithinRadius.aspx", b.Html);
+			Assert.DoesNotContain("Map.aspx", b.Html);
+			// Locations' coordinates come from the zip code instead of the address finder.
+			b.Get("../Locations.aspx");
+			b.Submit("addNewButton", "Add new location");
+			b.Submit("address", "1 Main Street", "zipCode", "02139", "getCoordsButton", "Get coordinates");
+			Assert.Contains("value=\"42.3647\"", b.Html);
+			Assert.DoesNotContain("confirmaddress('", b.Html);
 		}
 
 		[Fact]
@@ -166,6 +175,7 @@ namespace Resin.Tests
 		{
 			string text = Browser.Text(new Browser(unknownCounties.BaseUrl).Login("admin", "admin").Html);
 			Assert.Contains("ESRI messages: ESRI found no match for 'Atlantis County, Massachusetts'", text);
+			Assert.Contains("At least one county record has incomplete coorrdinate information.", text);
 			// "Hamp" matches Hampden and Hampshire counties; Application_Start asks for one candidate and takes the best.
 			Assert.DoesNotContain("multiple matches", text);
 			Assert.Equal(42.135, Convert.ToDouble(unknownCounties.Scalar("SELECT latitude FROM County WHERE name = 'Hamp'")));

@@ -251,6 +251,22 @@ namespace Resin.Tests
 			Assert.Contains("Radius: within 20 miles of 10° latitude, 10° longitude", report);
 			Assert.Contains("Ambulances Location County City/Town Address Miles Quantity Available Now In Use " + alpha + " Alpha" + tag + " 1 Main St 6.8 3 ", report);
 			Assert.DoesNotContain(beta, report);
+			// An empty distance is 0 to SQL Server; with no centre every location is listed.
+			report = Radius(Viewer(), "distance", "");
+			Assert.Contains(alpha, report);
+			Assert.Contains(beta, report);
+		}
+
+		[Fact]
+		public void InventoryWithinRadiusSortsByTheClickedColumnAndFlipsOnASecondClick()
+		{
+			Browser v = Viewer();
+			string report = Radius(v, "lat", "10", "longitude", "10", "distance", "100");
+			Assert.True(report.IndexOf(beta) < report.IndexOf(alpha), "the default sort is the first descriptor, descending");
+			report = Browser.Text(v.PostBack(v.Link("Miles")));
+			Assert.True(report.IndexOf(alpha) < report.IndexOf(beta), "nearest first");
+			report = Browser.Text(v.PostBack(v.Link("Miles")));
+			Assert.True(report.IndexOf(beta) < report.IndexOf(alpha), "farthest first");
 		}
 
 		[Fact]
@@ -263,7 +279,7 @@ namespace Resin.Tests
 			page = Aggregate(v, "InventoryAggregateByCounty.aspx", "iapc$lat", "10", "iapc$distance2", "20");
 			Assert.Contains("Under 'Radius from Point' either all three fields must be filled in or all three must be left blank.", page);
 			Assert.DoesNotContain("by county Alpha", page);
-			page = Radius(v, "cityId", "1", "distance", "900");
+			page = Radius(v, "cityId", "1", "distance", "abc");
 			Assert.Contains("The distance must be a number from 0 to 500 miles.", page);
 			Assert.DoesNotContain("Miles Quantity", page);
 		}

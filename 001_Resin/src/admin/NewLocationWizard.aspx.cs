@@ -177,6 +177,8 @@ namespace Resin.admin
 			zipCode.DataTextField = "code";
 			zipCode.DataBind();
 			zipCode.Items.Insert(0, new ListItem("", ""));
+			// The blank entry is chosen, as a browser shows it, so an untouched list posts no change.
+			zipCode.SelectedIndex = 0;
 
 			dr.Close();
 

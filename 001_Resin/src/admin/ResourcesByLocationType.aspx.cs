@@ -28,8 +28,8 @@ namespace Resin.admin
 		protected ListBox nonRelatedResourceTypeId ;
 		protected Button addNewResourceTypeId ;
 		DataTable dt ;
-		protected string deleteConfirmMessage;
-		protected string addNewListMessage;
+		protected string deleteConfirmMessage = "Are you sure you want to remove this resource type and its resources from the location type?";
+		protected string addNewListMessage = "-- Select a resource type --";
 		protected string inactiveResourceColor;
 		
 		protected virtual void Page_Load(object sender, EventArgs e)

@@ -45,7 +45,7 @@ namespace Resin.admin
 		
 		private int deleteButtonCellIndex;
 		
-		protected string deleteConfirmMessage;
+		protected string deleteConfirmMessage = "Are you sure you want to delete this unit?";
 		
 		protected Button addNewButton;
 		protected String newDefaultCode = "";

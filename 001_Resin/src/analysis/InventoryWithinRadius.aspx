@@ -41,14 +41,14 @@ Radius: <asp:Label id="radiusLabel" runat="server" /></p>
 <asp:Repeater id="resourceRepeater" runat="server">
 <ItemTemplate>
   <h3 id="resourceLabel" runat="server"></h3>
-  <asp:DataGrid id="dg" runat="server" AutoGenerateColumns="false" CellPadding="3">
+  <asp:DataGrid id="dg" runat="server" AutoGenerateColumns="false" CellPadding="3" AllowSorting="true" OnSortCommand="dg_SortCommand">
     <HeaderStyle Font-Bold="true" />
     <Columns>
-      <asp:BoundColumn DataField="locationName" HeaderText="Location" />
-      <asp:BoundColumn DataField="countyName" HeaderText="County" />
-      <asp:BoundColumn DataField="cityName" HeaderText="City/Town" />
-      <asp:BoundColumn DataField="address" HeaderText="Address" />
-      <asp:BoundColumn DataField="distance" HeaderText="Miles" DataFormatString="{0:0.0}" ItemStyle-HorizontalAlign="Right" />
+      <asp:BoundColumn DataField="locationName" SortExpression="locationName" HeaderText="Location" />
+      <asp:BoundColumn DataField="countyName" SortExpression="countyName" HeaderText="County" />
+      <asp:BoundColumn DataField="cityName" SortExpression="cityName" HeaderText="City/Town" />
+      <asp:BoundColumn DataField="address" SortExpression="address" HeaderText="Address" />
+      <asp:BoundColumn DataField="distance" SortExpression="distance" HeaderText="Miles" DataFormatString="{0:0.0}" ItemStyle-HorizontalAlign="Right" />
     </Columns>
   </asp:DataGrid>
 </ItemTemplate>

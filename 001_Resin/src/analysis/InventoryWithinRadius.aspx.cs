@@ -331,10 +331,8 @@ namespace Resin.analysis
 				Header1.Visible = false;
 				Footer1.Visible = false;
 				displayPanel.Visible = true;
+				BindResults(); 
 			}
-			// The results are bound even when validation fails, with only the summary shown, so a
-			// failed submit still queries the database.
-			BindResults(); 
 
 		}
 
@@ -376,7 +374,6 @@ namespace Resin.analysis
 			// shared com, whose parameters each call clears.
 			CreateDataDescriptorColumns(r1["id"].ToString(), dg);
 			dg.ItemDataBound += new DataGridItemEventHandler(dg_ItemDataBound);
-			dg.SortCommand +=new DataGridSortCommandEventHandler(dg_SortCommand);
 			dg.DataSource = GetDataView(r1["id"].ToString(), 
 				countyDoubleList.ChosenListValueString, distance.Text,
 				cityId.SelectedValue, lat.Text, longitude.Text);
@@ -458,7 +455,7 @@ namespace Resin.analysis
 			}
 		}
 
-		private void dg_SortCommand(object sender, DataGridSortCommandEventArgs e) 
+		protected void dg_SortCommand(object sender, DataGridSortCommandEventArgs e) 
 		{
 			string prevColumn = SortColumn;
 			// One SortColumn and SortAscend in view state serve all resource grids, so sorting one

@@ -104,6 +104,12 @@ namespace Resin.Tests
 			Assert.Contains("ResponseDirector", b.Row("newmanager Person"));
 			Assert.Equal(4, site.Count("SELECT COUNT(*) FROM XrefUserRole x JOIN [User] u ON u.id = x.userId WHERE u.credName = 'newmanager' AND x.roleId IN (1003, 1004, 1009, 1010)"));
 			Assert.EndsWith("/manager/default.aspx", new Browser(site.BaseUrl).Login("newmanager", "pw").Url);
+
+			// With no input role chosen, the user has output roles only and lands on the reports.
+			b.Submit("addNewButton", "Add new user");
+			b.Submit(NewUser("newviewer", "roleId", null, "outputRoleId", "1010"));
+			Assert.Equal(0, site.Count("SELECT COUNT(*) FROM XrefUserRole x JOIN [User] u ON u.id = x.userId JOIN Role r ON r.id = x.roleId WHERE u.credName = 'newviewer' AND r.type = 'input'"));
+			Assert.EndsWith("/common/Reports.aspx", new Browser(site.BaseUrl).Login("newviewer", "pw").Url);
 		}
 
 		[Fact]

@@ -225,7 +225,7 @@ namespace Resin.Tests
 						fields.Add(new KeyValuePair<string, string>(name, Attr(o.Groups[1].Value, "value") ?? o.Groups[2].Value));
 						any = true;
 					}
-				if (!any && options.Count > 0 && Attr(m.Groups[1].Value, "multiple") == null && Attr(m.Groups[1].Value, "size") == null)
+				if (!any && options.Count > 0 && Attr(m.Groups[1].Value, "multiple") == null && (Attr(m.Groups[1].Value, "size") ?? "1") == "1")
 					fields.Add(new KeyValuePair<string, string>(name, Attr(options[0].Groups[1].Value, "value") ?? options[0].Groups[2].Value));
 			}
 			foreach (Match m in Regex.Matches(Html, "<textarea\\b([^>]*)>(.*?)</textarea>", RegexOptions.IgnoreCase | RegexOptions.Singleline))

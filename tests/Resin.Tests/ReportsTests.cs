@@ -267,6 +267,11 @@ namespace Resin.Tests
 			Assert.True(report.IndexOf(alpha) < report.IndexOf(beta), "nearest first");
 			report = Browser.Text(v.PostBack(v.Link("Miles")));
 			Assert.True(report.IndexOf(beta) < report.IndexOf(alpha), "farthest first");
+			report = Browser.Text(v.PostBack(v.Link("Quantity")));
+			Assert.True(report.IndexOf(alpha) < report.IndexOf(beta), "the least first");
+			report = Browser.Text(v.PostBack(v.Link("Quantity")));
+			Assert.True(report.IndexOf(beta) < report.IndexOf(alpha), "the most first");
+			Assert.Contains("Miles Quantity Available Now In Use", report);
 		}
 
 		[Fact]

@@ -51,6 +51,12 @@ namespace Resin.analysis
 				selectPanel.Visible = true;
 				PopulateLists();
 			}
+			else if (displayPanel.Visible)
+			{
+				// The descriptor columns exist only once bound, so the shown results are bound
+				// again before a click on one of their headers is raised.
+				BindResults();
+			}
 		}
 
 
@@ -152,10 +158,6 @@ namespace Resin.analysis
 			primaryDA.Fill(dt);
 
 			resourceRepeater.DataSource = dt;
-			// The handler is attached on every bind and is not removed, so a second BindResults in
-			// the same request would run it twice per item.
-			resourceRepeater.ItemDataBound += new RepeaterItemEventHandler(this.resourceRepeater_ItemDataBound);
-
 			resourceRepeater.DataBind();
 
 			SetLabels();
@@ -489,6 +491,7 @@ namespace Resin.analysis
 			sda = new SqlDataAdapter(com);
 
 			submitButton.Click += new System.EventHandler(submitButton_Click);
+			resourceRepeater.ItemDataBound += new RepeaterItemEventHandler(this.resourceRepeater_ItemDataBound);
 			cancelButton.Click += new System.EventHandler(cancelButton_Click);
 			resourceDoubleList.AvailableFilterTextBox.TextChanged +=new System.EventHandler(AvailableFilterTextBox_TextChanged);
 

@@ -216,9 +216,10 @@ namespace Resin
 					message.Text = "ERROR #" + se.Number + " - " + se.Message;
 				}
 				message.Style["color"] = "red";
-				// The addNew flag is registered again after a failure so that a retried save is
+				// The addNew flag of a failed insert is registered again so that a retried save is
 				// still treated as an insert.
-				this.RegisterHiddenField("addNew","1");
+				if(Request.Form["addNew"] != null)
+					this.RegisterHiddenField("addNew","1");
 			}
 			finally
 			{

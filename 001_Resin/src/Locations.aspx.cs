@@ -205,7 +205,8 @@ namespace Resin
 			this.DataGrid1.DataBind();
 			if (so.IsDataManager || so.IsDataEnterer)
 			{
-				if (!so.IsAdmin)
+				// the header keeps its text in view state, so it is named once, on the first request
+				if (!so.IsAdmin && !IsPostBack)
 				{
 					headerCell.InnerText += " for " + so.OrganizationName;
 				}
@@ -412,10 +413,32 @@ namespace Resin
 		{
 			SqlCommand com;
 			NameValueCollection nvc = this.Request.Form;
+			if (so.HighestPrivilege < InputPrivilege.DataManager)
+			{
+				return;
+			}
 			System.Data.DataTable schema = SqlClientUtils.GetSchemaTable("Location", conn);
 			schema.TableName = "Location";
 			if (Regex.IsMatch(nvc["id"], "[0-9]+"))
 			{
+				// A data manager saves only a location of its organization, as on edit.
+				if (so.HighestPrivilege == InputPrivilege.DataManager)
+				{
+					com = new SqlCommand("select COUNT(id) from Location where id = @id AND (dataEntryOrganizationId = @organizationId OR resourceOwnerOrganizationId = @organizationId);", conn);
+					com.Parameters.Add("@id", nvc["id"]);
+					com.Parameters.Add("@organizationId", so.OrganizationId);
+					if(conn.State != System.Data.ConnectionState.Open)
+						conn.Open();
+					int numRecords = int.Parse(com.ExecuteScalar().ToString());
+					conn.Close();
+					if (numRecords < 1)
+					{
+						SwitchPanels();
+						message.Text = "You are not authorized to edit that association.";
+						message.ForeColor = Color.Red;
+						return;
+					}
+				}
 				com = SqlClientUtils.CreateUpdateCommand(schema);
 				com.Parameters["@id"].Value = nvc["id"].ToString();
 			}
@@ -838,7 +861,7 @@ namespace Resin
 					}
 					else
 					{
-						message = "Also, the system could not find coordinates for this Zip code.";
+						message += " Also, the system could not find coordinates for this Zip code.";
 						RegisterClientAlertScriptBlock("noMatch", message);
 					}
 				dr.Close();

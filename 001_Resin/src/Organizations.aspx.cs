@@ -287,7 +287,7 @@ namespace Resin
 			DataTable schema = SqlClientUtils.GetSchemaTable("Organization", conn);
 			schema.TableName = "Organization";
 			// The hidden field is only present when the edited row was added through addNewButton,
-			// and is put back on failure so a retry still inserts.
+			// and is put back when that insert fails so a retry still inserts.
 			if (Request.Form["addNew"] != null)
 			{
 				com = SqlClientUtils.CreateInsertCommand(schema);
@@ -323,8 +323,9 @@ namespace Resin
 				}
 				message.Style["color"] = "red";
 				// On failure the grid is not rebound, so the row stays in edit mode with what was
-				// typed.
-				RegisterHiddenField("addNew","1");
+				// typed; a failed insert keeps its flag.
+				if (Request.Form["addNew"] != null)
+					RegisterHiddenField("addNew","1");
 			}
 			finally
 			{

@@ -88,7 +88,7 @@ namespace Resin
 			ht.Add(SessionKeys.SelectedResourceTypeId, null);
 			ht.Add(SessionKeys.SelectedResourceTypeName, null);
 			ht.Add(SessionKeys.LocationIdList, null);
-			ht.Add(SessionKeys.UsesDemoData, null);
+			ht.Add(SessionKeys.UsesDemoData, false);
 			ht.Add(SessionKeys.ConnStringKey, null);
 			ht.Add(SessionKeys.EsriObject, null);
 			ht.Add(SessionKeys.CountyCollection, null);
@@ -138,7 +138,7 @@ namespace Resin
 		{
 			get 
 			{
-				if (this.IsOutputAdmin) return InputPrivilege.Admin;
+				if (this.IsOutputAdmin) return OutputPrivilege.Admin;
 				else if (this.IsSeniorPlanner) return OutputPrivilege.SeniorPlanner; 
 				else if (this.IsResponseDirector) return OutputPrivilege.ResponseDirector; 
 				else if (this.IsExternalVIP) return OutputPrivilege.ExternalVIP; 

@@ -236,6 +236,25 @@ namespace Resin
 
 				string[] excludeColumns = {"isActiveRecord","usesDemoData",""};
 
+				// A data manager saves only a user of its organization, the users its list shows.
+				if (isUpdate && so.HighestPrivilege == InputPrivilege.DataManager)
+				{
+					com.CommandText = "SELECT COUNT(*) FROM [User] WHERE id = @id AND organizationId = @organizationId;";
+					com.Parameters.Add("@id", formData["id"]);
+					com.Parameters.Add("@organizationId", so.OrganizationId);
+					com.Connection = conn;
+					conn.Open();
+					int count = int.Parse(com.ExecuteScalar().ToString());
+					conn.Close();
+					if (count < 1)
+					{
+						message.Text = "ERROR: You are not authorized to edit that user.";
+						message.Style["color"] = "red";
+						message.Visible = true;
+						return;
+					}
+				}
+
 				if (isUpdate)
 				{
 					// remove the credPass column from the update if no value was supplied, implying "do not change"
@@ -260,6 +279,9 @@ namespace Resin
 					com.Parameters["@usesDemoData"].Value = 0;  // we are adding a new user, so set usesDemoData to "False"
 				}
 
+				// a data manager's user stays in its organization
+				if (so.HighestPrivilege == InputPrivilege.DataManager)
+					com.Parameters["@organizationId"].Value = so.OrganizationId;
 				SqlClientUtils.BindParameters(com.Parameters, formData);
 
 				// terminate variables and start executing the query string
@@ -456,6 +478,25 @@ namespace Resin
 			// delete command
 			else if (e.CommandName == "delete")
 			{
+				// A data manager deactivates only a data enterer of its organization, as the list's alert says.
+				if (so.HighestPrivilege == InputPrivilege.DataManager)
+				{
+					SqlCommand check = new SqlCommand(@"SELECT COUNT(*) FROM [User] u WHERE u.id = @userId AND u.organizationId = @organizationId
+						AND NOT EXISTS (SELECT * FROM XrefUserRole x JOIN Role r ON r.id = x.roleId WHERE x.userId = u.id AND r.type = 'input' AND r.privilegeLevel > @privilegeLevel);", conn);
+					check.Parameters.Add("@userId", e.Item.Cells[0].Text);
+					check.Parameters.Add("@organizationId", so.OrganizationId);
+					check.Parameters.Add("@privilegeLevel", (int)InputPrivilege.DataEnterer);
+					conn.Open();
+					int count = int.Parse(check.ExecuteScalar().ToString());
+					conn.Close();
+					if (count < 1)
+					{
+						listMessage.Text = "You do not have privileges to delete this user.";
+						listMessage.Style["color"] = "red";
+						listMessage.Visible = true;
+						return;
+					}
+				}
 				// set user.isActiveRecord = 0
 				SqlCommand com = new SqlCommand("DeactivateUser");
 				com.CommandType = CommandType.StoredProcedure;

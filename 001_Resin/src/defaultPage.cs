@@ -136,8 +136,10 @@ namespace Resin
 					// Do any redirect if necessary
 					string postLoginPage;
 
-					if(Request.QueryString["ReturnUrl"] != null)
-						postLoginPage = Request.QueryString["ReturnUrl"].ToString();
+					// Only a path on this site is followed after sign-in.
+					string returnUrl = Request.QueryString["ReturnUrl"];
+					if(returnUrl != null && returnUrl.StartsWith("/") && !returnUrl.StartsWith("//") && !returnUrl.StartsWith("/\\"))
+						postLoginPage = returnUrl;
 					else if(resinSession.IsAdmin)
 						postLoginPage = ResinApplication.adminHomeUrl;
 					else if(resinSession.IsDataManager)

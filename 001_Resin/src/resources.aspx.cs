@@ -103,12 +103,9 @@ namespace Resin
 			}
 			MyDataGrid.DataSource = dt;
  			MyDataGrid.DataKeyField = "id";
-			// With no rows the page index is not corrected, so an empty result never asks for a
-			// page that cannot exist.
-			if (dt.Rows.Count > 0)
-			{
-				MyDataGrid.CurrentPageIndex = WebControlUtils.FixCurrentPageIndex(MyDataGrid);
-			}
+			// The page index is corrected for any result; with no rows it goes back to the first
+			// page, so an empty result never asks for a page that cannot exist.
+			MyDataGrid.CurrentPageIndex = WebControlUtils.FixCurrentPageIndex(MyDataGrid);
 			MyDataGrid.DataBind();
 		}
 		#endregion
@@ -227,7 +224,8 @@ namespace Resin
 				}
 				message.Style["color"] = "red";
 				// Put back so that a retry of a failed insert is still treated as an insert.
-				RegisterHiddenField("addNew","1");
+				if (Request.Form["addNew"] != null)
+					RegisterHiddenField("addNew","1");
 			}
 			finally
 			{

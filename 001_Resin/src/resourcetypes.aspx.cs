@@ -189,9 +189,10 @@ namespace Resin
 					message.Text = "ERROR #" + ex.Number + " - " + ex.Message;
 				}
 				message.Style["color"] = "red";
-				// After a failure the add-new flag is posted again, so a retry is still treated as
-				// an insert.
-				RegisterHiddenField("addNew", "1");
+				// After a failed insert the add-new flag is posted again, so a retry is still
+				// treated as an insert.
+				if (Request.Form["addNew"] != null)
+					RegisterHiddenField("addNew", "1");
 			}
 			finally
 			{

@@ -57,7 +57,7 @@ namespace Jalsano.Web.UI.WebControls
 		}
 		/// <summary>
 		/// Read when child controls are created, so it must be set before then; the text setters
-		/// cast to the matching button type.
+		/// set the text of the buttons as they were created.
 		/// </summary>
 		private Jalsano.Web.UI.WebControls.ButtonType buttonType = Jalsano.Web.UI.WebControls.ButtonType.Button;
 
@@ -87,9 +87,9 @@ namespace Jalsano.Web.UI.WebControls
 			set
 			{
 				EnsureChildControls();
-				if(this.ButtonType == Jalsano.Web.UI.WebControls.ButtonType.Button)
+				if(this.addToChosenButton is Button)
 					((Button)this.addToChosenButton).Text = value;
-				else if(this.ButtonType == Jalsano.Web.UI.WebControls.ButtonType.LinkButton)
+				else if(this.addToChosenButton is LinkButton)
 					((LinkButton)this.addToChosenButton).Text = value;
 			}
 		}
@@ -99,9 +99,9 @@ namespace Jalsano.Web.UI.WebControls
 			set
 			{
 				EnsureChildControls();
-				if(this.ButtonType == Jalsano.Web.UI.WebControls.ButtonType.Button)
+				if(this.addAllToChosenButton is Button)
 					((Button)this.addAllToChosenButton).Text = value;
-				else if(this.ButtonType == Jalsano.Web.UI.WebControls.ButtonType.LinkButton)
+				else if(this.addAllToChosenButton is LinkButton)
 					((LinkButton)this.addAllToChosenButton).Text = value;
 			}
 		}
@@ -111,9 +111,9 @@ namespace Jalsano.Web.UI.WebControls
 			set
 			{
 				EnsureChildControls();
-				if(this.ButtonType == Jalsano.Web.UI.WebControls.ButtonType.Button)
+				if(this.removeFromChosenButton is Button)
 					((Button)this.removeFromChosenButton).Text = value;
-				else if(this.ButtonType == Jalsano.Web.UI.WebControls.ButtonType.LinkButton)
+				else if(this.removeFromChosenButton is LinkButton)
 					((LinkButton)this.removeFromChosenButton).Text = value;
 			}
 		}
@@ -123,9 +123,9 @@ namespace Jalsano.Web.UI.WebControls
 			set
 			{
 				EnsureChildControls();
-				if(this.ButtonType == Jalsano.Web.UI.WebControls.ButtonType.Button)
+				if(this.removeAllFromChosenButton is Button)
 					((Button)this.removeAllFromChosenButton).Text = value;
-				else if(this.ButtonType == Jalsano.Web.UI.WebControls.ButtonType.LinkButton)
+				else if(this.removeAllFromChosenButton is LinkButton)
 					((LinkButton)this.removeAllFromChosenButton).Text = value;
 			}
 		}
@@ -293,6 +293,7 @@ namespace Jalsano.Web.UI.WebControls
 			//this ensures that all child controls are created for postback controls
 			//and allows event handling for them
 			EnsureChildControls();			
+			base.OnLoad(e);
 		}
 
 		protected override void CreateChildControls()
@@ -369,6 +370,7 @@ namespace Jalsano.Web.UI.WebControls
 			writer.RenderBeginTag(HtmlTextWriterTag.Tr);
 			writer.RenderBeginTag(HtmlTextWriterTag.Td);
 
+			int rows = this.availableListBox.Rows;
 			if(this.showAvailableFilterTextBox)
 			{
 				this.availableFilterTextBox.RenderControl(writer);
@@ -376,11 +378,12 @@ namespace Jalsano.Web.UI.WebControls
 				this.availableFilterButton.RenderControl(writer);
 				writer.RenderBeginTag(HtmlTextWriterTag.Br);
 				writer.RenderEndTag();
-				// Reduces Rows by 2 to make room for the filter row. The change persists on the
-				// control, so every render with the filter shown subtracts 2 again.
-				this.availableListBox.Rows -= 2;
+				// Reduces Rows by 2, to at least 1, to make room for the filter row, for this
+				// render only.
+				this.availableListBox.Rows = Math.Max(1, rows - 2);
 			}
 			this.availableListBox.RenderControl(writer);
+			this.availableListBox.Rows = rows;
 
 			writer.RenderEndTag();
 			writer.AddAttribute(HtmlTextWriterAttribute.Valign, "Middle", false); 
@@ -510,8 +513,7 @@ namespace Jalsano.Web.UI.WebControls
 			string filter = null;
 
 			// Items moved back to the available list pass through the current filter text. Items
-			// that fail the filter are still removed from the chosen list but are never added
-			// back.
+			// that fail the filter stay in the chosen list.
 			if(sender.Equals(this.addToChosenButton))
 			{
 				from = this.availableListBox; to = this.chosenListBox; selectedOnly = true;
@@ -565,11 +567,13 @@ namespace Jalsano.Web.UI.WebControls
 				// The match is a case-insensitive substring test. An empty filter matches every
 				// item, and a null filter means no filtering.
 				if(filter == null || li.Text.ToLower().IndexOf(filter.ToLower()) > -1)
+				{
 					toListBox.Items.Add(li);
-				// Placeholder items can be moved along with real ones; RemoveEmptyListItem strips
-				// them once the list has more than one item.
-				if(fromListBox.Items.Contains(li))
-					fromListBox.Items.Remove(li);
+					// Placeholder items can be moved along with real ones; RemoveEmptyListItem
+					// strips them once the list has more than one item.
+					if(fromListBox.Items.Contains(li))
+						fromListBox.Items.Remove(li);
+				}
 			}
 		}
 

@@ -142,6 +142,21 @@ namespace Resin.Tests
 		}
 
 		[Fact]
+		public void ResourceTypeWithoutDataDescriptorsOpensEmpty()
+		{
+			Browser b;
+			NewEnterer(out b);
+			string name = NewName("Bare");
+			int locationType = Convert.ToInt32(site.Scalar("INSERT INTO LocationType (name) VALUES (@n); SELECT SCOPE_IDENTITY();", "@n", name));
+			int resourceType = Convert.ToInt32(site.Scalar("INSERT INTO ResourceType (name, inventoryClassId) VALUES (@n, 1); SELECT SCOPE_IDENTITY();", "@n", name));
+			site.Scalar("INSERT INTO Resource (name, resourceTypeId, isActive) VALUES (@n, @t, 1); INSERT INTO XrefLocationTypeResource (locationTypeId, resourceId) SELECT @lt, id FROM Resource WHERE name = @n;",
+				"@n", name + " Cot", "@t", resourceType, "@lt", locationType);
+			NewLocation(name + " Hall", locationType);
+			OpenInventory(b, name + " Hall", name);
+			Assert.Contains(name + " Cot", b.Html);
+		}
+
+		[Fact]
 		public void RefusedValueShowsTheMessageAndSavesNothing()
 		{
 			Browser b;

@@ -82,6 +82,20 @@ namespace Resin.Tests
 		}
 
 		[Fact]
+		public void DoubleListRaisesItsLoadEventAndSetsButtonTextsAfterTheButtonTypeChanges()
+		{
+			DoubleList list = new DoubleList();
+			bool loaded = false;
+			list.Load += delegate { loaded = true; };
+			typeof(System.Web.UI.Control).GetMethod("OnLoad", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(list, new object[] { EventArgs.Empty });
+			Assert.True(loaded);
+			list.AddToChosenButtonText = "Add";
+			list.ButtonType = Jalsano.Web.UI.WebControls.ButtonType.LinkButton;
+			list.RemoveFromChosenButtonText = "Remove";
+			Assert.Equal("Remove", ((Button)list.FindControl("removeFromChosenButton")).Text);
+		}
+
+		[Fact]
 		public void DoubleListJoinsTheChosenValues()
 		{
 			DoubleList list = new DoubleList();

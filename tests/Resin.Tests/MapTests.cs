@@ -52,6 +52,8 @@ namespace Resin.Tests
 			Browser b = site.Admin("admin/NewLocationWizard.aspx");
 			b.Submit("address", "1 Main Street", "cityId", "2", "stateId", "1", "zipCode", "02139", "getCoordsButton", "get coordinates");
 			Assert.Contains("confirmaddress('1 Main Street\\nCambridge\\nMassachusetts 02139', '1 Main Street\\n Cambridge\\n Massachusetts\\n 02139', '-71.1029', '42.3641');", b.Html);
+			b.Submit("address", "1 O'Neil Street", "getCoordsButton", "get coordinates");
+			Assert.Contains("confirmaddress('1 O\\u0027Neil Street\\nCambridge", b.Html);
 			// Boston without a zip code: the address finder has several matches, one per zip code.
 			b.Submit("address", "1 Main Street", "cityId", "1", "stateId", "1", "zipCode", "", "getCoordsButton", "get coordinates");
 			Assert.Contains("No matching address could be found. Providing a Zip code may solve the problem.", b.Html);

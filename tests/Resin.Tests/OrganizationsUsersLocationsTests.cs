@@ -81,6 +81,15 @@ namespace Resin.Tests
 			b.Submit("addNewButton", "Add new");
 			b.PostBack(b.Link("save new", "save new"), "", b.Field("name", "save new"), "State Emergency Management Agency");
 			Assert.Contains("ERROR: A record already exists with the same primary key", b.Html);
+			// a failed edit saved again under a free name renames the organization
+			AddOrganization("0 Retried Org");
+			b.Get("Organizations.aspx");
+			b.PostBack(b.Link("edit", "0 Retried Org"));
+			b.PostBack(b.Link("update", "update"), "", b.Field("name", "update"), "State Emergency Management Agency");
+			Assert.Contains("ERROR: A record already exists with the same primary key", b.Html);
+			b.PostBack(b.Link("update", "update"), "", b.Field("name", "update"), "0 Retried Org Renamed");
+			Assert.Equal(0, site.Count("SELECT COUNT(*) FROM Organization WHERE name = '0 Retried Org'"));
+			Assert.Equal(1, site.Count("SELECT COUNT(*) FROM Organization WHERE name = '0 Retried Org Renamed'"));
 			b.Get("Organizations.aspx");
 			b.PostBack(b.Link("delete", "State Emergency Management Agency"));
 			Assert.Contains("ERROR: Cannot delete this Organization as it is referenced by at least one location.", b.Html);

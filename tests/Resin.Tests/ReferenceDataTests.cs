@@ -201,6 +201,28 @@ namespace Resin.Tests
 		}
 
 		[Fact]
+		public void FailedUpdateIsRetriedAsAnUpdate()
+		{
+			int rt = Insert("INSERT INTO ResourceType (name, inventoryClassId) VALUES (@n, 1)", "@n", "Kilns " + tag);
+			Insert("INSERT INTO ResourceType (name, inventoryClassId) VALUES (@n, 1)", "@n", "Ovens " + tag);
+			Insert("INSERT INTO LocationType (name) VALUES (@n)", "@n", "Kilns " + tag);
+			Insert("INSERT INTO LocationType (name) VALUES (@n)", "@n", "Ovens " + tag);
+			Insert("INSERT INTO Resource (name, resourceTypeId, isActive) VALUES (@n, @t, 1)", "@n", "Kilns " + tag, "@t", rt);
+			Insert("INSERT INTO Resource (name, resourceTypeId, isActive) VALUES (@n, @t, 1)", "@n", "Ovens " + tag, "@t", rt);
+			foreach (string[] page in new[] { new[] { "admin/LocationTypes.aspx", "LocationType" }, new[] { "resourcetypes.aspx", "ResourceType" }, new[] { "resources.aspx", "Resource" } })
+			{
+				Browser b = site.Admin(page[0]);
+				if (page[1] == "Resource")
+					b.Submit("__EVENTTARGET", "lstResourceTypeID", "lstResourceTypeID", rt.ToString());
+				EditRow(b, "Kilns " + tag, "name", "Ovens " + tag);
+				Assert.Contains(KeyMessage, b.Html);
+				b.PostBack(b.Link("update"), "", ByIds(b, new[] { "name", "Forges " + tag }));
+				Assert.Equal(0, site.Count("SELECT COUNT(*) FROM [" + page[1] + "] WHERE name = @n", "@n", "Kilns " + tag));
+				Assert.Equal(1, site.Count("SELECT COUNT(*) FROM [" + page[1] + "] WHERE name = @n", "@n", "Forges " + tag));
+			}
+		}
+
+		[Fact]
 		public void DeletingARecordInUseShowsWhatUsesIt()
 		{
 			int lt = Insert("INSERT INTO LocationType (name) VALUES (@n)", "@n", "Barn " + tag);

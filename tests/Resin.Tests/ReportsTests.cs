@@ -234,6 +234,11 @@ namespace Resin.Tests
 			Assert.Contains("Population: 400,000", report);
 			// 8 ambulances per 400,000 people is 0.02 per 1,000.
 			Assert.Contains("Ambulances (ea) 8 0.0200 0 0.0000 0 0.0000 ", report);
+			// A county of unknown population gives no population total.
+			site.Scalar("INSERT INTO County (name, code, stateId) VALUES (@n, '99999', 1)", "@n", "Gamma" + tag);
+			a.Get(site.BaseUrl + "analysis/InventoryAggregatePerCapita.aspx");
+			Choose(a, "iapc$countyDoubleList", Id("County", "Gamma" + tag).ToString());
+			Assert.Contains("Population: Vehicles", Browser.Text(a.Submit("iapc$submitButton", "View report")));
 		}
 
 		[Fact]
@@ -272,6 +277,16 @@ namespace Resin.Tests
 			report = Browser.Text(v.PostBack(v.Link("Quantity")));
 			Assert.True(report.IndexOf(beta) < report.IndexOf(alpha), "the most first");
 			Assert.Contains("Miles Quantity Available Now In Use", report);
+		}
+
+		[Fact]
+		public void ChosenItemsTheAvailableFilterHidesStayChosen()
+		{
+			Browser v = Viewer();
+			v.Get(site.BaseUrl + "analysis/InventoryWithinRadius.aspx");
+			Choose(v, "resourceDoubleList", "4");
+			v.Submit("resourceDoubleList$chosenListBox", "4", "resourceDoubleList$availableFilterTextBox", "zzz", "resourceDoubleList$removeFromChosenButton", "  <  ");
+			Assert.Contains("value=\"4\"", Regex.Match(v.Html, "<select[^>]*resourceDoubleList\\$chosenListBox.*?</select>", RegexOptions.Singleline).Value);
 		}
 
 		[Fact]

@@ -90,6 +90,8 @@ namespace Resin.Tests
 
 			Assert.Contains("Error occured while inserting data", b.Html);
 			Assert.DoesNotContain("Error occured while performing rollback", b.Html);
+			Assert.DoesNotContain("have been added", b.Html);
+			Assert.Contains("Step 3", b.Html);
 			Assert.Null(LocationOrg("Wizard Clinic " + id));
 			Assert.Null(site.Scalar("SELECT id FROM Organization WHERE name = @n", "@n", "Wizard Org " + id));
 		}

@@ -28,7 +28,7 @@ namespace Resin.admin
 			if (!filename.StartsWith(basePath, StringComparison.OrdinalIgnoreCase))
 				throw new HttpException(404, "File not found.");
 			
-			FileStream fs = new FileStream(filename,FileMode.Open);
+			FileStream fs = new FileStream(filename,FileMode.Open,FileAccess.Read,FileShare.Read);
 
 			Response.ContentType = "application/vnd.ms-access";
 			string dn = Request.QueryString["filename"].Substring(Request.QueryString["filename"].IndexOf("/")+1); 

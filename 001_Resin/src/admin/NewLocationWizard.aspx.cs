@@ -2,6 +2,7 @@ namespace Resin.admin
 {
 	using System;
 	using System.Data;
+	using System.Web;
 	using System.Web.UI;
 	using System.Web.UI.HtmlControls;
 	using System.Web.UI.WebControls;
@@ -391,6 +392,10 @@ namespace Resin.admin
 				cust.IsValid = false;
 				Validators.Add(cust);
 
+				// nothing was saved: the user step stays, with the error
+				conn.Close();
+				orgPanel.Visible = false;
+				return;
 			}
 
 			// close connection
@@ -556,7 +561,7 @@ namespace Resin.admin
 			
 			if( info.candidates != null && info.candidates.Length == 1 )
 			{
-				object[] aa1 = { this.address.Text + @"\n" + this.cityId.SelectedItem.Text + @"\n" + this.stateId.SelectedItem.Text + " " + this.zipCode.SelectedItem.Text, info.candidates[0].description1.Replace(",", @"\n").Trim(), info.candidates[0].point.x, info.candidates[0].point.y };
+				object[] aa1 = { HttpUtility.JavaScriptStringEncode(this.address.Text) + @"\n" + HttpUtility.JavaScriptStringEncode(this.cityId.SelectedItem.Text) + @"\n" + HttpUtility.JavaScriptStringEncode(this.stateId.SelectedItem.Text) + " " + HttpUtility.JavaScriptStringEncode(this.zipCode.SelectedItem.Text), HttpUtility.JavaScriptStringEncode(info.candidates[0].description1).Replace(",", @"\n").Trim(), info.candidates[0].point.x, info.candidates[0].point.y };
 				RegisterStartupScript("callConfirmMethod", string.Format("<script>confirmaddress('{0}', '{1}', '{2}', '{3}');</script>", aa1));
 			}
 			else
@@ -596,7 +601,7 @@ namespace Resin.admin
 					}
 					else 
 					{
-						message = "Also, the system could not find coordinates for this Zip code.";
+						message += " Also, the system could not find coordinates for this Zip code.";
 						RegisterClientAlertScriptBlock( "noMatch", message );
 					}
 					dr.Close();

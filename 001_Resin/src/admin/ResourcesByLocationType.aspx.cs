@@ -172,7 +172,9 @@ namespace Resin.admin
 				StringBuilder qry = new StringBuilder();
 				// Deleting the old links and inserting the checked ones go out as one batch inside
 				// one transaction, so the set of links for the type is replaced as a whole.
+				// XACT_ABORT makes a failing insert roll back the whole batch.
 				qry.Append(@"
+					SET XACT_ABORT ON;
 					BEGIN TRANSACTION;
 					DELETE FROM XrefLocationTypeResource
 					WHERE LocationTypeId = @locationTypeId
@@ -285,9 +287,8 @@ namespace Resin.admin
 		{
 			dg.EditItemIndex = -1 ;
 
-			// Only the stored procedure call depends on this check; the prompt entry (-1) is not
-			// filtered out here.
-			if( Regex.IsMatch(nonRelatedResourceTypeId.SelectedItem.Value , "[0-9]*" ) )
+			// Only a chosen type's id is added; the prompt entry (-1), or no choice, adds nothing.
+			if( Regex.IsMatch(nonRelatedResourceTypeId.SelectedValue , "^[0-9]+$" ) )
 			{
 				com = new SqlCommand();
 				com.CommandType = CommandType.StoredProcedure ;

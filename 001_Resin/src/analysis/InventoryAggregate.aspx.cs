@@ -54,14 +54,14 @@ namespace Resin.analysis
 			}
 			
 			if (iapc.RadiusIsDefined()) {
-				radiusLabel.Text = "within " + iapc.distance.Text + " miles of " + iapc.cityId.SelectedItem.Text;
+				radiusLabel.Text = "within " + Server.HtmlEncode(iapc.distance.Text) + " miles of " + Server.HtmlEncode(iapc.cityId.SelectedItem.Text);
 			}
 			else {
 				radiusLabel.Text = "not defined";
 			}
 
 			if (iapc.Radius2IsDefined()) {
-				radius2Label.Text = "within " + iapc.distance2.Text + " miles of " + iapc.lat.Text + "&deg; latitude, " + iapc.longitude.Text + "&deg; longitude";
+				radius2Label.Text = "within " + Server.HtmlEncode(iapc.distance2.Text) + " miles of " + Server.HtmlEncode(iapc.lat.Text) + "&deg; latitude, " + Server.HtmlEncode(iapc.longitude.Text) + "&deg; longitude";
 			}
 			else {
 				radius2Label.Text = "not defined";

@@ -317,18 +317,6 @@ namespace Resin.analysis
 			to.numberOfClasses = Math.Max(numClasses, 2);
 			to.geographyLevel = "County";
 
-			decimal firstBucketValue = new decimal(-1);
-			// The bucket edge is floored only for maxima of 4 or more, so small values still split
-			// into four parts; e.g. max 10 gives edges 2, 4, 6.
-			if(maxValue>= 4)
-			{
-				firstBucketValue = Decimal.Floor(maxValue * new decimal(.25));
-			} 
-			else 
-			{
-				firstBucketValue = maxValue * new decimal(.25);
-			}
-
 			// These hex colors are the same as the RGB strings used for the matching county
 			// classes below.
 			string[] colorCodes = new string[]{"CEE5C8","A4D4AE","52BA82","00865F"};
@@ -379,15 +367,15 @@ namespace Resin.analysis
 						// Counties with a value of 0 are drawn grey and have no legend row.
 						kv.value = "204,204,204";
 					} 
-					else if(rowValue < firstBucketValue && rowValue > new decimal(0))
+					else if(rowValue <= range[1] && rowValue > new decimal(0))
 					{
 						kv.value = "206,229,200";
 					} 
-					else if(rowValue <= firstBucketValue * new decimal(2))
+					else if(rowValue <= range[3])
 					{
 						kv.value = "164,212,174";
 					} 
-					else if(rowValue <= firstBucketValue * new decimal(3))
+					else if(rowValue <= range[5])
 					{
 						kv.value = "82,186,130";
 					} 
@@ -403,15 +391,15 @@ namespace Resin.analysis
 					{
 						kv.value = "204,204,204";
 					} 
-					else if(rowValue < firstBucketValue && rowValue > 0)
+					else if(rowValue <= range[1] && rowValue > 0)
 					{
 						kv.value = "206,229,200";
 					} 
-					else if(rowValue <= firstBucketValue * new decimal(2))
+					else if(rowValue <= range[3])
 					{
 						kv.value = "164,212,174";
 					} 
-					else if(rowValue <= firstBucketValue * new decimal(3))
+					else if(rowValue <= range[5])
 					{
 						kv.value = "82,186,130";
 					} 

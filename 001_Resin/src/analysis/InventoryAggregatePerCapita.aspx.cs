@@ -53,9 +53,9 @@ namespace Resin.analysis
 				com.Connection.Open();
 			SqlDataReader myR = com.ExecuteReader();
 			myR.Read();
-			// SUM returns NULL when no ids match, and GetInt32 would then throw. The ExecuteScalar
-			// branch below formats a null as an empty string instead.
-			totalPopulation.Text = string.Format("{0:#,##0}", myR.GetInt32(0));
+			// SUM returns NULL when no population is known; like the ExecuteScalar branch below,
+			// a null is formatted as an empty string.
+			totalPopulation.Text = string.Format("{0:#,##0}", myR.GetValue(0));
 			myR.Close();
 			com.Connection.Close();
 			}

@@ -430,7 +430,7 @@ namespace Resin.analysis
 				// This checks membership in a pipe-delimited list. Surrounding the value with
 				// pipes, as in "|red|", stops partial names from matching. A scheme not in the
 				// list leaves the palette unset.
-				if ( "|red|grey|orange|green|blue|coldToHot|".IndexOf("|" + this.demographicColorScheme + "|") >= 0 )
+				if ( "|red|grey|orange|green|blue|coldtohot|".IndexOf("|" + this.demographicColorScheme + "|") >= 0 )
 					{
 					to.colorPalette = this.demographicColorScheme;
 					}

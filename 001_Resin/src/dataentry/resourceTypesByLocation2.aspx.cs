@@ -267,7 +267,7 @@ namespace Resin.dataentry{
 			if(e.Item.ItemType == ListItemType.Item || e.Item.ItemType == ListItemType.AlternatingItem) {
 				DataRowView myRow = (DataRowView) e.Item.DataItem;
 				// Descriptor 1007 is rendered as a Yes/No list instead of a text box.
-				if(int.Parse(myRow["dataDescriptorId"].ToString()) == 1007) {
+				if(myRow["dataDescriptorId"].ToString() == "1007") {
 					//yes, this is the one we must change.
 					HtmlTableCell valueCell = (HtmlTableCell)e.Item.FindControl("valueCell");
 					valueCell.Align = "center";
@@ -353,9 +353,9 @@ namespace Resin.dataentry{
 				resourceId = form[formPrefix + "resourceId"];
 				id = form[formPrefix + "id"];
 
-				// One UTC timestamp text per input set; it is passed as a parameter and converted
-				// to datetime in SQL.
-				now = DateTime.UtcNow.ToString();
+				// One UTC timestamp text per input set, in ISO 8601 form that SQL converts the same
+				// whatever its date format; it is passed as a parameter and converted to datetime in SQL.
+				now = DateTime.UtcNow.ToString("s");
 
 				// With an "all" field posted, an existing row is updated whenever old or new value
 				// is non-empty, even if unchanged.

@@ -238,7 +238,7 @@ namespace Resin.Tests
 			site.Scalar("INSERT INTO County (name, code, stateId) VALUES (@n, '99999', 1)", "@n", "Gamma" + tag);
 			a.Get(site.BaseUrl + "analysis/InventoryAggregatePerCapita.aspx");
 			Choose(a, "iapc$countyDoubleList", Id("County", "Gamma" + tag).ToString());
-			Assert.Contains("Population: Vehicles", Browser.Text(a.Submit("iapc$submitButton", "View report")));
+			Assert.Matches("Counties: Gamma\\w+ Population: [A-Z]", Browser.Text(a.Submit("iapc$submitButton", "View report")));
 		}
 
 		[Fact]
